@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using STU = Valnenix.System;
+using ObveRix.Cryptography;
+using System.Xml;
+using ObveRix.Extensions;
+using System.Xml.Serialization;
+
+namespace Valnenix.digiDevice
+{
+    [Serializable]
+    public class ServerConfiguration : ICloneable
+    {
+        public ServerConfiguration()
+        {
+            PortNumber = 4616;
+        }
+
+        internal ServerConfiguration(byte[] b)
+        {
+            PortNumber = STU.ByteArray.ToUInt16(b, 0);
+            if (PortNumber == 0)
+                PortNumber = 4616;
+            HostName = STU.ByteArray.ToIA5String(b, 2, 125);
+        }
+
+        public string HostName { get; set; }
+
+        public ushort PortNumber { get; set; }
+
+        public byte[] ToBytes()
+        {
+            Valnenix.System.ByteArray b = new STU.ByteArray(127);
+            b.SetRange(0, STU.ByteArray.FromUInt16(PortNumber));
+            b.SetRange(2, STU.ByteArray.FromIA5String(HostName));
+            return b.ToBytes();
+        }
+
+        public ServerConfiguration Clone()
+        {
+            return (ServerConfiguration)MemberwiseClone();
+        }
+        object ICloneable.Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+
+    [Serializable]
+    public class WiFiConnection : ICloneable
+    {
+        public WiFiConnection()
+        {
+            this.SSID = "";
+            this.Passphrase = "";
+        }
+
+        internal WiFiConnection(byte[] b)
+        {
+            this.Encryption = (Encryption)(b[1] & 0x0F);
+            this.PassphraseFormat = (PassphraseFormat)((b[1] & 0xF0) / 16);
+            if (b[2] == 0xFF)
+                this.SSID = "";
+            else 
+                this.SSID = STU.ByteArray.ToIA5String(b, 2, 64);
+            this.Passphrase = STU.ByteArray.ToIA5String(b, 66, 128);
+        }
+
+        public Encryption Encryption { get; set; }
+        public string SSID { get; set; }
+        public PassphraseFormat PassphraseFormat { get; set; }
+
+        [XmlElement("Passphrase")]
+        public byte[] PassphraseEncrypted;
+
+        [XmlIgnore]
+        public string Passphrase
+        {
+            get
+            {
+                if (PassphraseEncrypted == null)
+                    return null;
+
+                STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
+                byte key = b.Length > 0 ? (byte)b[0] : (byte)0;
+                return STU.ByteArray.ToIA5String(Data.Decrypt(PassphraseEncrypted, key));
+            }
+            set
+            {
+                STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
+                byte key = b.Length > 0 ? (byte)b[0] : (byte)0;
+                b = new STU.ByteArray(256);
+                b.SetRange(0, STU.ByteArray.FromIA5String(value));
+                byte[] raw = b.ToBytes();
+                PassphraseEncrypted = Data.Encrypt(raw, key);
+            }
+        }
+
+        public byte[] ToBytes()
+        {
+            Valnenix.System.ByteArray b = new STU.ByteArray(194);
+            b[1] = (byte)((byte)Encryption | ((byte)PassphraseFormat * 16));
+            b.SetRange(2, STU.ByteArray.FromIA5String(SSID));
+            b.SetRange(66, STU.ByteArray.FromIA5String(Passphrase));
+            return b.ToBytes();
+        }
+
+        public WiFiConnection Clone()
+        {
+            return (WiFiConnection)MemberwiseClone();
+        }
+        object ICloneable.Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+
+    public class WiFiConnections : IEnumerable<WiFiConnection>
+    {
+        internal WiFiConnections()
+        {
+            list = new List<WiFiConnection>();
+        }
+
+        public void Add(WiFiConnection item)
+        {
+            list.Add(item);
+        }
+
+        public void Clear()
+        {
+            list.Clear();
+        }
+
+        public void Remove(WiFiConnection item)
+        {
+            list.Remove(item);
+        }
+
+        private List<WiFiConnection> list;
+
+        public IEnumerator<WiFiConnection> GetEnumerator()
+        {
+            return (IEnumerator<WiFiConnection>)list.GetEnumerator();
+        }
+
+        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
+        {
+            return (global::System.Collections.IEnumerator)list.GetEnumerator();
+        }
+    }
+}// namespace

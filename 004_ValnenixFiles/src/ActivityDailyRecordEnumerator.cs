@@ -1,0 +1,69 @@
+#pragma warning disable 1591
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using Valnenix.System;
+
+namespace Valnenix.Files {
+    public class ActivityDailyRecordEnumerator : IEnumerator {
+        private int activityPointerOldestRecord;
+        private int activityPointerNewestRecord;
+        private byte[] activityDailyRecords;
+
+        private int current = -1;
+
+        internal ActivityDailyRecordEnumerator(int activityPointerOldestRecord, int activityPointerNewestRecord, byte[] activityDailyRecords) {
+            this.activityPointerOldestRecord = activityPointerOldestRecord;
+            this.activityPointerNewestRecord = activityPointerNewestRecord;
+            this.activityDailyRecords = activityDailyRecords;
+        }
+
+        object IEnumerator.Current {
+            get {
+                return this.Current;
+            }
+        }
+
+        public ActivityDailyRecord Current {
+            get {
+                if (current == -1) {
+                    throw new IndexOutOfRangeException("Enumerator not started.");
+                }
+
+                return this.GetActivityDailyRecord(current);
+            }
+        }
+
+        public bool MoveNext() {
+            if (current == activityPointerNewestRecord) {
+                return false;
+            }
+
+            if (current == -1) {
+                if (ByteArray.ToUInt16(activityDailyRecords, 2) == 0) {
+                    return false;
+                }
+                current = activityPointerOldestRecord;
+            } else {
+                int recordLength = ByteArray.ToUInt16(activityDailyRecords, current + 2);
+                current += recordLength;
+            }
+
+            return true;
+        }
+
+        public void Reset() {
+            current = -1;
+        }
+
+        private ActivityDailyRecord GetActivityDailyRecord(int pointer) {
+            int recordLength = ByteArray.ToUInt16(activityDailyRecords, pointer + 2);
+            if (recordLength == 0) {
+                return null;
+            }
+            return new ActivityDailyRecord(ByteArray.Subbyte(activityDailyRecords, pointer, recordLength));
+        }
+    }
+}

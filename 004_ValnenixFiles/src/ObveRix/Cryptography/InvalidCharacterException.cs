@@ -1,0 +1,7 @@
+using System;
+
+namespace ObveRix.Cryptography {
+    class InvalidCharacterException : ArgumentException {
+        public InvalidCharacterException() { }
+    }
+}
