@@ -1315,6 +1315,10 @@ namespace Valnenix.Files
 	public enum Status
 	{
 		/// <summary>
+		/// Record is not archived yet.
+		/// </summary>
+		RemainsOnCard = 0x00000000,
+		/// <summary>
 		/// Record is archived in the company's premises. At the moment this flag is only available to the VU.
 		/// </summary>
 		Archived = 0x00000010,

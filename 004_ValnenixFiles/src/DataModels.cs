@@ -2,7 +2,7 @@ using Valnenix.System;
 
 namespace Valnenix.Files
 {
-  public class ActivityChangeInfoCollection : System.Collections.ObjectModel.Collection<ActivityChangeInfo>
+  public class ActivityChangeInfoCollection : global::System.Collections.ObjectModel.Collection<ActivityChangeInfo>
   {
     internal ActivityChangeInfoCollection(int activityRecordCount, TimeReal activityRecordDate, byte[] activityChangeInfo) : this(activityRecordCount, activityRecordDate, activityChangeInfo, false) { }
     internal ActivityChangeInfoCollection(int activityRecordCount, TimeReal activityRecordDate, byte[] activityChangeInfo, bool IsVehicleUnit)

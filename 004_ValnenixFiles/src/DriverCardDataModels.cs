@@ -3,7 +3,7 @@ using Valnenix.System;
 
 namespace Valnenix.Files
 {
-  public class CardIWDataRecordCollection_G1 : System.Collections.ObjectModel.Collection<CardIWDataRecord_G1>
+  public class CardIWDataRecordCollection_G1 : global::System.Collections.ObjectModel.Collection<CardIWDataRecord_G1>
   {
     internal CardIWDataRecordCollection_G1(FileContent fileContent)
     {
@@ -61,7 +61,7 @@ namespace Valnenix.Files
     }
   }
 
-  public class CardIWDataRecordCollection_G2 : System.Collections.ObjectModel.Collection<CardIWDataRecord_G2>
+  public class CardIWDataRecordCollection_G2 : global::System.Collections.ObjectModel.Collection<CardIWDataRecord_G2>
   {
     internal CardIWDataRecordCollection_G2(FileContent fileContent)
     {

@@ -46,6 +46,13 @@ namespace Valnenix.Files
 
         public Exception FileParseException { get; private set; }
 
+        public Firmware Firmware { get; private set; }
+
+        public byte[] GetDeviceFileHeader()
+        {
+            return this.Firmware.GetDeviceFileHeader();
+        }
+
         public bool IsFileParseSuccessful => this.FileParseException == null;
 
         public VerifySignatureResult VerifySignatures()

@@ -10,7 +10,23 @@ namespace Valnenix.Files
         VehicleUnit,
         ControlCard,
         CompanyCard,
-        vTachDriverKey
+        vTachDriverKey,
+
+        // File types as a download device stores them (the low 4 bits of its type byte)
+        DriversCardApplication = DriverCard,
+        WorkshopCardApplication = WorkshopCard,
+        CompanyCardApplication = CompanyCard,
+        C1B = DriverCard,
+        V1B = VehicleUnit,
+        DownloadedCardFile = DriverCard,
+        DownloadedManufacturingFile = VehicleUnit,
+        SensorDownloadCab = 9,
+        SensorDownloadTachograph = 10,
+        SensorDownloadTaccsChine = 11,
+        TachographGen2_EventlogSecondGeneration = 12,
+        Ctp = 13,
+        PortableMotionSensor = 14,
+        Firmware = 15
     }
 
     public enum VerifyResult

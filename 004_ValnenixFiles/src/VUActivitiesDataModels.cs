@@ -2,7 +2,7 @@ using Valnenix.System;
 
 namespace Valnenix.Files
 {
-  public class VUPlaceDailyWorkPeriodRecordCollection_G1 : System.Collections.ObjectModel.Collection<VUPlaceDailyWorkPeriodRecord_G1>
+  public class VUPlaceDailyWorkPeriodRecordCollection_G1 : global::System.Collections.ObjectModel.Collection<VUPlaceDailyWorkPeriodRecord_G1>
   {
     internal VUPlaceDailyWorkPeriodRecordCollection_G1(FileContent fileContent)
     {
@@ -62,7 +62,7 @@ namespace Valnenix.Files
       entryTypeDailyWorkPeriod = data[22];
     }
   }
-  public class VUPlaceDailyWorkPeriodRecordCollection_G2 : System.Collections.ObjectModel.Collection<VUPlaceDailyWorkPeriodRecord_G2>
+  public class VUPlaceDailyWorkPeriodRecordCollection_G2 : global::System.Collections.ObjectModel.Collection<VUPlaceDailyWorkPeriodRecord_G2>
   {
     internal VUPlaceDailyWorkPeriodRecordCollection_G2(FileContent fileContent)
     {

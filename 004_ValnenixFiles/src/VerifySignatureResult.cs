@@ -20,7 +20,7 @@ namespace Valnenix.Files
         public bool success { get; private set; }
     }
 
-    public class SectionResultCollection : System.Collections.Specialized.NameObjectCollectionBase
+    public class SectionResultCollection : global::System.Collections.Specialized.NameObjectCollectionBase
     {
         internal void Add(string fileID, int fileOccurrence, bool success)
         {
@@ -147,9 +147,9 @@ namespace Valnenix.Files
                 result.SectionResults.Add(sr);
             }
 
-            if ((result.Result == VerifyResult.Unverified) || (result.Result == VerifyResult.Success))
+            if ((result.Result == VerifyResult.Unsigned) || (result.Result == VerifyResult.Success))
             {
-                if (r2.Result != VerifyResult.Unverified)
+                if (r2.Result != VerifyResult.Unsigned)
                 {
                     result.Result = r2.Result;
                     result.Exception = r2.Exception;

@@ -298,7 +298,7 @@ namespace Valnenix.digiDevice
                 int tachoFileLength = tachoFile.Length;
                 bool tachoFileSigned = false;
 
-                Firmware fw = tachoFile.Firmware;
+                Files.Firmware fw = tachoFile.Firmware;
                 if (fw.GetDeviceFileHeader()[4] == 0xAA)
                     tachoFileSigned = true;
 
@@ -352,7 +352,7 @@ namespace Valnenix.digiDevice
             Types tachoFileType = file.Type;
             if (tachoFileType == Types.Firmware)
             {
-                Firmware fw = file.Firmware;
+                Files.Firmware fw = file.Firmware;
 
                 if (!fw.IsChecksumCorrect())
                     throw new FirmwareFileException(Properties.Resources.FirmwareFileNotRecognised);

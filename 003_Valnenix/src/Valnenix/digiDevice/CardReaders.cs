@@ -43,13 +43,13 @@ namespace Valnenix.digiDevice
             Connections.ConnectionAdded += new EventHandler(Connections_ConnectionAdded);
             Connections.ConnectionRemoved += new EventHandler(Connections_ConnectionRemoved);
 
-            System.Threading.Timer tmDetectConnections = null;
-            tmDetectConnections = new System.Threading.Timer(delegate(object state)
+            global::System.Threading.Timer tmDetectConnections = null;
+            tmDetectConnections = new global::System.Threading.Timer(delegate(object state)
             {
                 tmDetectConnections.Dispose();
                 DetectConnections();
             });
-            tmDetectConnections.Change(1000, System.Threading.Timeout.Infinite);
+            tmDetectConnections.Change(1000, global::System.Threading.Timeout.Infinite);
         }
 
         ~CardReaders()
@@ -172,7 +172,7 @@ namespace Valnenix.digiDevice
                 inDetectConnections = true;
 
                 HybridDictionary updated = new HybridDictionary();
-                System.Collections.ArrayList connectionEvents = new System.Collections.ArrayList();
+                global::System.Collections.ArrayList connectionEvents = new global::System.Collections.ArrayList();
 
                 string[] hidDevices = ObveRix.Utilities.Hid.GetDevices(0x264B, (ushort)0x0C00, (ushort)0x0c02, (ushort)0x0F00);
                 foreach (string connectionPath in hidDevices)
@@ -200,7 +200,7 @@ namespace Valnenix.digiDevice
                     }
                 }
 
-                string[] SCDevices = ObveRix.Utilities.SmartCard.GetReaders();
+                string[] SCDevices = SmartCard.GetReaders();
                 foreach (string connectionPath in SCDevices)
                 {
                     if (!updated.Contains(connectionPath))

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;
-using Valnenix.Data;
 using Valnenix.Files;
 using Valnenix.System;
 
@@ -706,7 +705,7 @@ namespace Valnenix.digiDevice
                     if (file.Type == Types.Firmware)
                     {
                         // Check firmware file
-                        Firmware firmware = file.Firmware;
+                        Files.Firmware firmware = file.Firmware;
                         if (!firmware.IsChecksumCorrect())
                         {
                             throw new FirmwareFileException(Properties.Resources.FirmwareFileNotRecognised);
@@ -754,7 +753,7 @@ namespace Valnenix.digiDevice
             {
                 case Types.Firmware:
                     // Check firmware file
-                    Firmware firmware = file.Firmware;
+                    Files.Firmware firmware = file.Firmware;
                     if (!firmware.IsChecksumCorrect())
                     {
                         throw new FirmwareFileException(Properties.Resources.FirmwareFileNotRecognised);

@@ -120,7 +120,7 @@ namespace Valnenix.digiDevice
 
         private void Refresh()
         {
-            System.Threading.Thread.Sleep(500);
+            global::System.Threading.Thread.Sleep(500);
 
             byte[] IdentityBytes = refresh();
 

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using STU = Valnenix.System;
 using ObveRix.Cryptography;
 using System.Xml;
-using ObveRix.Extensions;
 using System.Xml.Serialization;
 
 namespace Valnenix.digiDevice

@@ -8,7 +8,7 @@ namespace Valnenix.digiDevice
 	{
 		#region Variables
 
-		private ObveRix.Utilities.SmartCard smartCard;
+		private SmartCard smartCard;
 
 		#endregion
 
@@ -17,7 +17,7 @@ namespace Valnenix.digiDevice
 		public SmartCardConnection(string connectionPath)
 			: base(connectionPath)
 		{
-			this.smartCard = new ObveRix.Utilities.SmartCard(connectionPath);
+			this.smartCard = new SmartCard(connectionPath);
 		}
 
 		#endregion

@@ -1,11 +1,10 @@
 namespace Valnenix.digiDevice
 {
-    using System;
+    using global::System;
 
     public delegate void BatteryLowEventHandler(object sender, BatteryLowEventArgs e);
     public delegate void CardReadProgressEventHandler(object sender, CardReadProgressEventArgs e);
     public delegate void CardReaderConnectionEventHandler(object sender, CardReaderConnectionEventArgs e);
-    internal delegate byte[] CardReaderIdentityRefresh();
     public enum CardReaderType
     {
         digicard = 0,
@@ -33,7 +32,6 @@ namespace Valnenix.digiDevice
     public delegate void DataEventHandler(object sender, DataEventArgs e);
     public delegate void DeviceChangeEventHandler(object sender, DeviceChangeEventArgs e);
     public delegate void DeviceConnectionEventHandler(object sender, DeviceConnectionEventArgs e);
-    internal delegate byte[] DeviceIdentityRefresh();
     public enum DeviceTypes : int
     {
         Unsupported = 0,
@@ -44,12 +42,14 @@ namespace Valnenix.digiDevice
         digicard = 0xb,
         iTrack = 0xd,
         digifob = 0xf,
+        digidlx = 0x10,
+        digidle = 0x11,
         digidleex = 0x12,
         digivu2 = 0x13,
         digifobpro2 = 20,
         digicard2 = 0x17,
     }
-    internal delegate System.Collections.Generic.List<DirectoryListItem> DirectoryListItemsRefresh(out int requiresArchiving);
+    internal delegate global::System.Collections.Generic.List<DirectoryListItem> DirectoryListItemsRefresh(out int requiresArchiving);
     internal delegate void DownloadLogItemsClear();
     public enum DownloadLogStatus : byte
     {
@@ -82,6 +82,7 @@ namespace Valnenix.digiDevice
         ManufacturingCard = 5,
         VehicleUnit = 6,
         MotionSensor = 7,
+        NotValidated = -1,
     }
     [FlagsAttribute]
     public enum ExtendedOptions : byte
@@ -133,6 +134,10 @@ namespace Valnenix.digiDevice
         Red = 0x2,
         Both = 0x3,
         Auto = 0x4,
+        None = Off,
+        Amber = Both,
+        Flashing = 0x8,
+        Amber_Green = 0x10,
     }
     internal delegate void LastDownloadItemsAdd(string registration, Valnenix.System.TimeReal lastDownload);
     internal delegate void LastDownloadItemsClear();
@@ -209,6 +214,37 @@ namespace Valnenix.digiDevice
         Summaries = (byte)2,
         Information = (byte)4,
         Latest = (byte)8,
+    }
+    // Configuration sections of the device (Protocol.ConfigSections, Protocol.IndexedSections).
+    internal enum Register : byte
+    {
+        DeviceIdentity = 0x01,
+        DeviceConfiguration = 0x02,
+        DeviceStatus = 0x03,
+        Languages = 0x06,
+        VUDownloadOptionLatest = 0x10,
+        VUDownloadOptionAll = 0x11,
+        VUDownloadOptionCustom = 0x12,
+        VUDownloadOptionSpecial = 0x13,
+        VUDownloadOptionDates = 0x14,
+        FileForwardingInfo = 0x20,
+        FileForwardingParameter = 0x21,
+        ServerConfiguration = 0x40,
+        GlobalLANIP = 0x41,
+        MobileNetwork = 0x42,
+        MobileNetworkPreferred = 0x43,
+        ProxyServer = 0x4F,
+        MobileNetworkInfo = 0x70,
+        WiFiConnectionServer = 0x71,
+        WiFiConnectionLANIP = 0x72,
+        WiFiConnectionProxyServer = 0x73,
+        WiFiConnectionNetwork = 0x74,
+        MobileSignalStrength = 0x76,
+        MobileGSMServiceAvailability = 0x77,
+    }
+    internal enum DeviceStatusInfo : byte
+    {
+        Device = 0x00,
     }
     public enum AutoDeleteMode : byte
     {
