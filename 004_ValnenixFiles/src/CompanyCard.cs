@@ -25,7 +25,7 @@ namespace Valnenix.Files
 
         private CompanyCardIdentification CompanyCardIdentification
         {
-            get { return companyCardIdentification ?? (companyCardIdentification = (CompanyCardIdentification)GetDataModel("0520", 2)); }
+            get { return companyCardIdentification ?? (companyCardIdentification = (CompanyCardIdentification)(GetDataModel("0520", 2) ?? GetDataModel("0520", 0))); }
         }
 
         #endregion

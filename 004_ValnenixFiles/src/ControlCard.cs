@@ -23,7 +23,7 @@ namespace Valnenix.Files
 
         private ControlCardIdentification ControlCardIdentification
         {
-            get { return controlCardIdentification ?? (controlCardIdentification = (ControlCardIdentification)GetDataModel("0520", 2)); }
+            get { return controlCardIdentification ?? (controlCardIdentification = (ControlCardIdentification)(GetDataModel("0520", 2) ?? GetDataModel("0520", 0))); }
         }
 
         public CardNumber CardNumber

@@ -249,6 +249,7 @@ namespace Valnenix.Files
 					case "0002": return new CardIccIdentification(fileContent.contents);
 					case "0005": return new CardChipIdentification(fileContent.contents);
 					case "0501": return new ControlCardApplicationIdentification(fileContent.contents);
+					case "0520": return new ControlCardIdentification(fileContent.contents);
 					case "050C": return new ControlActivityRecordCollection(fileContent.contents);
 					default: break;
 				}
@@ -275,6 +276,7 @@ namespace Valnenix.Files
 					case "0002": return new CardIccIdentification(fileContent.contents);
 					case "0005": return new CardChipIdentification(fileContent.contents);
 					case "0501": return new CompanyCardApplicationIdentification(fileContent.contents);
+					case "0520": return new CompanyCardIdentification(fileContent.contents);
 					case "050D": return new CompanyActivityRecordCollection(fileContent.contents);
 					default: break;
 				}
@@ -338,6 +340,7 @@ namespace Valnenix.Files
 				case "7633":
 
 				case "7624":
+				case "7634":
 				case "7625":
 				case "7635":
 					switch ((RecordType)Enum.Parse(typeof(RecordType), fileContent.recordType))

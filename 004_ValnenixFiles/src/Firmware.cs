@@ -30,7 +30,11 @@ namespace Valnenix.Files {
                 fileHeaderType = binaryFile[8];
 
                 fileHeader = ByteArray.Subbyte(binaryFile, 0, 64);
-                languageHeader = ByteArray.Subbyte(binaryFile, 65536, 16);
+                if (binaryFile.Length > 65536) {
+                    languageHeader = ByteArray.Subbyte(binaryFile, 65536, 16);
+                } else {
+                    languageHeader = new byte[] { 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255 };
+                }
                 fileContents = binaryFile;
             }
         }

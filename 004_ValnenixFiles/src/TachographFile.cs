@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 using Valnenix.Files.Properties;
 using Valnenix.System;
@@ -29,6 +30,7 @@ namespace Valnenix.Files
             }
 
             this.getFileType();
+            if (this.Type == Types.Firmware) this.Firmware = new Firmware(filename);
         }
 
         public TachographFile(Byte[] file)
@@ -50,7 +52,44 @@ namespace Valnenix.Files
 
         public byte[] GetDeviceFileHeader()
         {
-            return this.Firmware.GetDeviceFileHeader();
+            // 60 bytes as a download device keeps them per file (its file info less type and length):
+            // the download date (4), then the name bytes its directory list reads for the file's type.
+            ByteArray header = new ByteArray(60);
+            FileContent section;
+            switch (this.Type)
+            {
+                case Types.Firmware:
+                    return this.Firmware.GetDeviceFileHeader();
+                case Types.VehicleUnit:
+                    // Registration text (13) and its code page, 0x80, up to 4 further TREPs and the number of days
+                    byte[] vrn = (section = this.FileContents["7631", RecordType.VehicleRegistrationIdentification, 0]) != null ? section.contents.Subbyte(1, 14)
+                        : (section = this.FileContents["7621", RecordType.VehicleRegistrationNumber, 0]) != null ? section.contents.Subbyte(0, 14)
+                        : this.FileContents["7601", "VehicleIdentification", 0].contents.Subbyte(18, 14);
+                    header.SetRange(0, ByteArray.FromTimeReal(this.VehicleUnit.CurrentDateTime));
+                    header.SetRange(4, vrn.Subbyte(1, 13));
+                    header[17] = vrn[0];
+                    header[18] = 0x80;
+                    header.SetRange(19, this.FileContents.TREPs.GetTREPsIncluded());
+                    break;
+                case Types.DriverCard:
+                case Types.WorkshopCard:
+                case Types.ControlCard:
+                case Types.CompanyCard:
+                    // Card identification (14), code page at 15, holder name (company name for a company card) (40)
+                    if ((section = this.FileContents["050E", 2] ?? this.FileContents["050E", 0]) != null)
+                        header.SetRange(0, section.contents.Subbyte(0, 4));
+                    if ((section = this.FileContents["0520", 2] ?? this.FileContents["0520", 0]) != null)
+                    {
+                        byte[] c = section.contents;
+                        int at = this.Type == Types.WorkshopCard || this.Type == Types.ControlCard ? 137 : 65;
+                        string name = this.Type == Types.CompanyCard ? ByteArray.ToString(c, at, 36) : ByteArray.ToString(c, at, 36).TrimEnd() + " " + ByteArray.ToString(c, at + 36, 36);
+                        header.SetRange(4, c.Subbyte(1, 14));
+                        header[19] = c[at];
+                        header.SetRange(20, TachographEncoding.GetEncoding(c[at]).GetBytes(name.TrimEnd()));
+                    }
+                    break;
+            }
+            return header.ToBytes();
         }
 
         public bool IsFileParseSuccessful => this.FileParseException == null;
@@ -262,6 +301,13 @@ namespace Valnenix.Files
                     return;
                 }
             }
+            else if (this.data.Length >= 64 && (ByteArray.ToHexString(this.data, 0, 4) == "000817FF" || Regex.IsMatch(ByteArray.ToIA5String(this.data, 9, 5), @"^V\d\.\d\d$")))
+            {
+                // This is a device firmware file (multi-lingual, or header version "Vm.nn" at 9)
+                this.Firmware = new Firmware(this.data);
+                this.Type = Types.Firmware;
+                return;
+            }
 
             this.FileParseException = new TachoFileException(Resources.NotTachographFileException);
             this.FileContents = null;
@@ -373,6 +419,7 @@ namespace Valnenix.Files
                         case "7623":
                         case "7633":
                         case "7624":
+                        case "7634":
                         case "7625":
                         case "7635":
                             this.read_RecordArray(fileID, ref offset);

@@ -229,7 +229,7 @@ namespace Valnenix.Files
         internal CalibrationAdditionalDataRecordCollection(byte[] data)
             : base(data)
         {
-            calibrationPointerNewestRecord = ByteArray.ToUInt16(data, 2);
+            calibrationPointerNewestRecord = ByteArray.ToUInt16(data, 0);
 
             // Documents regroupés de tous les enregistrements jusqu'à ce qu'il n'y ait plus de données.
             int dataLength = data.Length;

@@ -30,6 +30,13 @@ namespace digiCentral
 		}
 	}
 
+	public class CompanyCardDetailsIncorrectException : DigiCentralException
+	{
+		public CompanyCardDetailsIncorrectException() : base(Resources.CompanyCardDetailsIncorrect)
+		{
+		}
+	}
+
 	public class ConnectionFailureException : DigiCentralException
 	{
 		public ConnectionFailureException(Exception innerException) : base(Resources.digiCentralConnectionFailed, innerException)

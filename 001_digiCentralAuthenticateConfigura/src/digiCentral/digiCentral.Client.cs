@@ -236,6 +236,11 @@ namespace digiCentral
 			Send(0x44, data);
 		}
 
+		public void SetCardHostError(byte[] data)
+		{
+			Send(Instructions.Card.Available, data);
+		}
+
 		public void SetProxyServer(ProxyOptions useProxy, string hostname, int portNumber, string username, string password)
 		{
 			UseProxy = useProxy;

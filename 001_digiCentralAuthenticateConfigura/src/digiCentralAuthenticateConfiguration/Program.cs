@@ -52,13 +52,13 @@ namespace digiCentralAuthenticateConfiguration
 
 		private void MyApplication_Shutdown(object sender, EventArgs e)
 		{
-			Settings.Default.Save();
+			Properties.Settings.Default.Save();
 		}
 
 		private void MyApplication_Startup(object sender, StartupEventArgs e)
 		{
 			// Set the current culture
-			Thread.CurrentThread.CurrentUICulture = Settings.Default.Language;
+			Thread.CurrentThread.CurrentUICulture = Properties.Settings.Default.Language;
 
 			// Check whether the service is installed
 			{

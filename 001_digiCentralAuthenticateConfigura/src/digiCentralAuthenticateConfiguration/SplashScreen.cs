@@ -24,8 +24,9 @@ namespace digiCentralAuthenticateConfiguration
             // Set the application icon
             this.Icon = Properties.Resources.App;
 
-            // Keep the application title font while the other controls use the standard font
-            using (var f = (Font)applicationTitle.Font.Clone())
+            // Keep the application title font while the other controls use the standard font. The
+            // clone stays undisposed: the title label paints with it (Mono fails on a disposed font).
+            var f = (Font)applicationTitle.Font.Clone();
             {
                 // This call also changes the title label, so its cloned font is put back just
                 // after.

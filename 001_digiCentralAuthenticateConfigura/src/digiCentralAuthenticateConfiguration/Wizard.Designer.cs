@@ -114,10 +114,18 @@ namespace digiCentralAuthenticateConfiguration
             this.treeView.HideSelection = false;
             this.treeView.ImageList = this.imageList;
             this.treeView.Name = "treeView";
+            // The nodes are built here, not read from the resources as TreeNode objects: Mono's
+            // TreeNode deserialization drops Name and children, and the pages are found by Name.
             this.treeView.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
-            ((System.Windows.Forms.TreeNode)(resources.GetObject("treeView.Nodes"))),
-            ((System.Windows.Forms.TreeNode)(resources.GetObject("treeView.Nodes1"))),
-            ((System.Windows.Forms.TreeNode)(resources.GetObject("treeView.Nodes2")))});
+            new System.Windows.Forms.TreeNode(resources.GetString("nodeRoot.Text"), new System.Windows.Forms.TreeNode[] {
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeServices.Text")) { Name = "nodeServices" },
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeNetwork.Text")) { Name = "nodeNetwork" },
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeCompanyCards.Text")) { Name = "nodeCompanyCards" } }) { Name = "nodeRoot" },
+            new System.Windows.Forms.TreeNode(resources.GetString("nodeDiagnostics.Text"), new System.Windows.Forms.TreeNode[] {
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeEventLog.Text")) { Name = "nodeEventLog" },
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeLogging.Text")) { Name = "nodeLogging" } }) { Name = "nodeDiagnostics" },
+            new System.Windows.Forms.TreeNode(resources.GetString("nodeSoftware.Text"), new System.Windows.Forms.TreeNode[] {
+                new System.Windows.Forms.TreeNode(resources.GetString("nodeAssemblies.Text")) { Name = "nodeAssemblies" } }) { Name = "nodeSoftware" }});
             this.treeView.ShowRootLines = false;
             this.treeView.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView_AfterSelect);
             // 

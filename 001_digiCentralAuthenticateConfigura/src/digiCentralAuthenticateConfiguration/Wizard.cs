@@ -710,7 +710,7 @@ namespace digiCentralAuthenticateConfiguration
             {
                 // On the UI thread Invoke runs the edit handler straight away. That handler
                 // ignores its sender and edits the selected row.
-                this.Invoke(new EventHandler(toolStripButtonEdit_Click), toolStripButtonEdit);
+                this.Invoke(new EventHandler(toolStripButtonEdit_Click), toolStripButtonEdit, EventArgs.Empty);
             }
         }
 

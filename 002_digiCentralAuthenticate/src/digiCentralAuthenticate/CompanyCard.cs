@@ -4,6 +4,8 @@ using System;
 using System.Net.Sockets;
 using digiCentral;
 using System.Threading;
+using DataEventArgs = digiCentral.DataEventArgs;
+using DataEventHandler = digiCentral.DataEventHandler;
 
 namespace digiCentralAuthenticate
 {

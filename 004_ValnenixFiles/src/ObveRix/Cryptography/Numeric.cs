@@ -2,7 +2,7 @@ using System;
 
 namespace ObveRix.Cryptography {
     internal sealed class Numeric {
-        private const string shortKey = "SHORT_KEY_PLACEHOLDER";
+        private const string shortKey = "QU3PWOEIRYT1A0LK98J2SD74FG56HZXCVMNB";
         private const string shortSet = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
         public static Int32 Decrypt(string value) {

@@ -3,8 +3,8 @@ using System.Text;
 
 namespace ObveRix.Cryptography {
     internal sealed class String {
-        private const string key = @"KEY_PLACEHOLDER";
-        private const string pos = @"POSITION_KEY_PLACEHOLDER";
+        private const string key = @"QUs3PWdnzOElIgRctYrT1Ae0qLKf9h8 J2wSoD7y4jFpG5m6_HZikXCbxVuMvNBa";
+        private const string pos = @"LiPrMmKuO0c9wI_JljNhB HdUn87pYGoVgkCvyFzTea6bq5RtDXZSxfE4s3WAQ21";
 
         public static string Decrypt(string code) {
             if (string.IsNullOrEmpty(code)) { return null; }
