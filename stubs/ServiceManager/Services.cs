@@ -86,7 +86,8 @@ namespace ServiceManager
             // mono-service refuses to start while its lock file exists (one left by a killed
             // service), and deletes it when the service ends.
             File.Delete(LockFile(entry));
-            Run("mono-service", string.Format("-l:{0} -d:{1} {2}", LockFile(entry), Path.GetDirectoryName(entry.PathName), Path.GetFileName(entry.PathName)));
+            // setsid: the service outlives the program that started it and its process group.
+            Run("setsid", string.Format("mono-service -l:{0} -d:{1} {2}", LockFile(entry), Path.GetDirectoryName(entry.PathName), Path.GetFileName(entry.PathName)));
             // mono-service goes to the background at once; the lock file tells when it runs.
             DateTime endTime = DateTime.Now.AddSeconds(10);
             while (RunningProcessId(entry) == 0)

@@ -274,20 +274,20 @@ namespace Valnenix.Files.Tests
 
         // ---- Firmware ----
 
-        private static string Encrypt(string type, object value) =>
-            (string)typeof(TachographFile).Assembly.GetType("ObveRix.Cryptography." + type).GetMethods().First(m => m.Name == "Encrypt" && m.GetParameters().Length == 1).Invoke(null, new[] { value });
-
-        /// <summary>A firmware image: header "V1.23A" of 0 date, product mask "DD7____" at 928, checksum at 1000, languages "V2.05B" at 65536.</summary>
+        /// <summary>
+        /// A firmware image: header "V1.23A" with date 0, product mask "DD7____" at 928 and checksum 133991 at 1000,
+        /// both encoded as 003's ObveRix.Cryptography encodes them, languages header "V2.05B" at 65536.
+        /// </summary>
         public static byte[] Image
         {
             get
             {
                 byte[] image = new byte[65600];
                 C(Z(8), H("01"), Ia5("V1.23A", 8), Ia5("English", 16), Ia5("Release build", 23)).CopyTo(image, 0);
-                Encoding.ASCII.GetBytes(Encrypt("String", "DD7____")).CopyTo(image, 928);
+                Encoding.ASCII.GetBytes("7wuf op8iMbR6ZMKEitqSzbYhGEUL3YThU6cJlRBKB75YyUARTRzt9R8k4BIKFG_Z").CopyTo(image, 928);
+                Encoding.ASCII.GetBytes("DB9UR7ACD").CopyTo(image, 1000);
                 Ia5("V2.05B", 16).CopyTo(image, 65545);
                 for (int i = 2000; i < 3000; i++) image[i] = (byte)i;
-                Encoding.ASCII.GetBytes(Encrypt("Numeric", image.Sum(b => (int)b))).CopyTo(image, 1000);
                 return Keep("firmware.bin", image);
             }
         }

@@ -86,6 +86,18 @@ namespace digiCentralAuthenticate.Properties {
             }
         }
 
+        internal static string ServiceStopped {
+            get {
+                return ResourceManager.GetString("ServiceStopped", resourceCulture);
+            }
+        }
+
+        internal static string SettingsNotFound {
+            get {
+                return ResourceManager.GetString("SettingsNotFound", resourceCulture);
+            }
+        }
+
         internal static string SocketDataReceived {
             get {
                 return ResourceManager.GetString("SocketDataReceived", resourceCulture);
