@@ -62,9 +62,9 @@ namespace Valnenix.Files
                     return this.Firmware.GetDeviceFileHeader();
                 case Types.VehicleUnit:
                     // Registration text (13) and its code page, 0x80, up to 4 further TREPs and the number of days
-                    byte[] vrn = (section = this.FileContents["7631", RecordType.VehicleRegistrationIdentification, 0]) != null ? section.contents.Subbyte(1, 14)
-                        : (section = this.FileContents["7621", RecordType.VehicleRegistrationNumber, 0]) != null ? section.contents.Subbyte(0, 14)
-                        : this.FileContents["7601", "VehicleIdentification", 0].contents.Subbyte(18, 14);
+                    FileContent g2v2 = this.FileContents["7631", RecordType.VehicleRegistrationIdentification, 0];
+                    FileContent g2 = this.FileContents["7621", RecordType.VehicleRegistrationNumber, 0];
+                    byte[] vrn = g2v2 != null ? g2v2.contents.Subbyte(1, 14) : g2 != null ? g2.contents : this.FileContents["7601", "VehicleIdentification", 0].contents.Subbyte(18, 14);
                     header.SetRange(0, ByteArray.FromTimeReal(this.VehicleUnit.CurrentDateTime));
                     header.SetRange(4, vrn.Subbyte(1, 13));
                     header[17] = vrn[0];
@@ -253,8 +253,9 @@ namespace Valnenix.Files
         private void getFileType()
         {
             var fileID = ByteArray.ToHexString(this.data, 0, 2);
-            uint tag = ByteArray.ToUInt32(this.data, 2, 1);
-            uint len = ByteArray.ToUInt32(this.data, 3, 2);
+            // A file shorter than a record header holds no card tag (and must not throw here)
+            uint tag = this.data.Length < 5 ? 0xFF : ByteArray.ToUInt32(this.data, 2, 1);
+            uint len = this.data.Length < 5 ? 0 : ByteArray.ToUInt32(this.data, 3, 2);
 
             if ((fileID == "0002" && tag == 0x00 && len == 0x0019) ||  // Driver Key
                 (fileID == "0501" && tag == 0x00 && len == 0x000A) || // SerialNumber

@@ -31,6 +31,7 @@ namespace FilesExample
             if (!file.IsFileParseSuccessful)
             {
                 Console.WriteLine("Parse error: {0}", Describe(file.FileParseException));
+                return 1;
             }
 
             switch (file.Type)
@@ -115,7 +116,7 @@ namespace FilesExample
                     Console.WriteLine("Device file header: none (multi-lingual image)");
                 }
             }
-            return file.IsFileParseSuccessful ? 0 : 1;
+            return 0;
         }
 
         private static string Describe(Exception exception)

@@ -34,6 +34,7 @@ namespace Valnenix.Files.Tests
             TachographFile unknown = new TachographFile(path);
             Assert.Equal(Types.Unknown, unknown.Type);
             Assert.Equal("File is not a Tachograph data file.", unknown.FileParseException.Message);
+            Assert.Equal("File is not a Tachograph data file.", new TachographFile(new byte[3]).FileParseException.Message);
 
             TachographFile truncated = new TachographFile(DriverG1.Take(200).ToArray());
             Assert.Equal(Types.DriverCard, truncated.Type);

@@ -46,6 +46,8 @@ namespace digiCentralAuthenticate
             DeviceManager.Settings.Language = Properties.Settings.Default.Language;
             DeviceManager.Settings.HIDDefaultRequestTimeout = digiCentralAuthenticateConfiguration.Properties.Settings.Default.HIDDefaultRequestTimeout;
             DeviceManager.Settings.SerialPortDefaultRequestTimeout = digiCentralAuthenticateConfiguration.Properties.Settings.Default.SerialPortDefaultRequestTimeout;
+            // The card readers are found a second after the first use: before the cards connect
+            CardReaders cardReaders = DeviceManager.CardReaders;
 
             // Each card connects itself a few seconds from now
             foreach (CompanyCardSetting setting in ApplicationSettings.Default.CompanyCardSettings)
