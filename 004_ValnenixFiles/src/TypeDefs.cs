@@ -13,8 +13,9 @@ namespace Valnenix.Files
         vTachDriverKey,
 
         // File types as a download device stores them (the low 4 bits of its type byte)
+        // DirectoryListItem reads a vehicle unit file's header (registration, TREPs) under WorkshopCardApplication
         DriversCardApplication = DriverCard,
-        WorkshopCardApplication = WorkshopCard,
+        WorkshopCardApplication = VehicleUnit,
         CompanyCardApplication = CompanyCard,
         C1B = DriverCard,
         V1B = VehicleUnit,

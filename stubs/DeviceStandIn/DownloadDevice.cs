@@ -54,7 +54,12 @@ namespace DeviceStandIn
         private bool configuring;
         private byte command;
 
-        public bool BatteryLow;
+        private bool batteryLow;
+        public bool BatteryLow
+        {
+            get { return batteryLow; }
+            set { batteryLow = value; Log(value ? "battery low" : "battery ok"); }
+        }
         public Action<string> Log = delegate { };
 
         public DownloadDevice(string serial, bool original, string folder)
@@ -65,7 +70,7 @@ namespace DeviceStandIn
             {
                 byte[] data = File.ReadAllBytes(path);
                 bool vu = data.Length > 1 && data[0] == 0x76;
-                StoredFile f = Create((byte)(vu ? 2 : 1), data.Length, Concat(Time(File.GetLastWriteTimeUtc(path)), vu ? VUName(data) : CardName(data)));
+                StoredFile f = Create((byte)(vu ? 3 : 1), data.Length, Concat(Time(File.GetLastWriteTimeUtc(path)), vu ? VUName(data) : CardName(data)));
                 Store(f, 0, data);
                 f.Complete = true;
                 int vid = 2 + 194 + 194, id = vu ? 0 : CardIdentification(data);
@@ -142,7 +147,8 @@ namespace DeviceStandIn
                 case 0x51: configuring = false; return new byte[0];
                 case 0x5C:
                     if (d[0] != 0) throw new Refused(0x01);
-                    return new byte[] { configuring ? (byte)1 : (byte)0, (byte)files.Count(f => f.Complete), (byte)FreeBlocks(), BatteryLow ? (byte)1 : (byte)0 };
+                    // configuring, low battery, files held, free blocks
+                    return Concat(new byte[] { configuring ? (byte)1 : (byte)0, BatteryLow ? (byte)1 : (byte)0 }, U16Bytes(files.Count(f => f.Complete)), U16Bytes(FreeBlocks()));
                 case 0x52:
                     if (d.Length > 0) throw new Refused(0x01);
                     return Encoding.ASCII.GetBytes(string.Join("\r\n", NetworksInReach) + "\r\n");
@@ -168,7 +174,7 @@ namespace DeviceStandIn
                 case 0x71: return U16Bytes(lastDownloads.Count);
                 case 0x72: return lastDownloads[U16(d, 0)];
                 case 0x73:
-                    int same = lastDownloads.FindIndex(l => l.Take(14).SequenceEqual(d.Take(14)));
+                    int same = lastDownloads.FindIndex(l => Text(l, 0, 14) == Text(d, 0, 14));
                     if (same >= 0) lastDownloads[same] = d.Take(18).ToArray();
                     else lastDownloads.Add(d.Take(18).ToArray());
                     return new byte[0];
@@ -202,7 +208,7 @@ namespace DeviceStandIn
                 case 0x14: return new byte[8];
                 case 0x20: return new byte[96];
                 case 0x21: return new byte[128];
-                case 0x40: return Concat(new byte[] { 0x12, 0x08 }, new byte[125]);
+                case 0x22: case 0x40: return Concat(new byte[] { 0x12, 0x08 }, new byte[125]);
                 case 0x41: case 0x72: return new byte[81];
                 case 0x42: return new byte[104];
                 case 0x43: return new byte[2];

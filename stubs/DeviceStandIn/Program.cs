@@ -9,9 +9,11 @@
  *
  * --fs      the file system the device presents (default sd; original refuses command 92)
  * --link    also makes PATH a symbolic link to the serial end (a fixed name for UseSerialPort)
- * --files   the folder whose files the device holds as its downloads (default: files/ beside it)
+ * --files   the folder whose files the device holds as its downloads (default: files/ beside it:
+ *           a driver card and a vehicle unit, the driver_g1 and vu_g1 samples of the Valnenix.Files tests)
  * --serial  the device's serial number (default 20000042, a digifobpro2)
- * Lines on standard input: "battery-low" (every reply is then AB), "battery-ok", "quit".
+ * Lines on standard input: "battery-low" (every reply is then AB), "battery-ok", "quit"; the
+ * stand-in also ends when its standard input closes.
  */
 using System;
 using System.IO;
@@ -84,18 +86,13 @@ namespace DeviceStandIn
             Thread input = new Thread(delegate ()
             {
                 string line;
-                while ((line = Console.ReadLine()) != null)
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 {
-                    switch (line.Trim())
-                    {
-                        case "battery-low": device.BatteryLow = true; break;
-                        case "battery-ok": device.BatteryLow = false; break;
-                        case "quit":
-                            if (link != null) unlink(link);
-                            Environment.Exit(0);
-                            break;
-                    }
+                    if (line.Trim() == "battery-low") device.BatteryLow = true;
+                    if (line.Trim() == "battery-ok") device.BatteryLow = false;
                 }
+                if (link != null) unlink(link);
+                Environment.Exit(0);
             });
             input.IsBackground = true;
             input.Start();

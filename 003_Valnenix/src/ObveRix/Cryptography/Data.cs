@@ -2,11 +2,19 @@ namespace ObveRix.Cryptography
 {
     internal sealed class Data
     {
-        // placeholder: 256-entry byte permutation table
-        private static readonly byte[] key = new byte[256];
+        // 256-entry byte permutation table (i * 167 + 13 mod 256; the device's own table is not in the code)
+        private static readonly byte[] key = Permutation(false);
 
-        // placeholder: inverse of the permutation table above
-        private static readonly byte[] reversekey = new byte[256];
+        // inverse of the permutation table above
+        private static readonly byte[] reversekey = Permutation(true);
+
+        private static byte[] Permutation(bool inverse)
+        {
+            byte[] table = new byte[256];
+            for (int i = 0; i < 256; i++)
+                table[inverse ? (byte)(i * 167 + 13) : i] = inverse ? (byte)i : (byte)(i * 167 + 13);
+            return table;
+        }
 
         public static byte[] Encrypt(byte[] data, byte seed)
         {

@@ -1163,7 +1163,7 @@ namespace Valnenix.digiDevice
                     {
                         this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)Register.MobileNetworkPreferred, data));
                     });
-                    for (byte index = 0; index < 12; index++)
+                    for (byte index = 0; index < 11; index++)
                     {
                         ret = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)((byte)Register.MobileNetworkPreferred + 1 + index)));
                         this.mobileNetworks.Add(new MobileNetwork(ret));
@@ -1180,7 +1180,7 @@ namespace Valnenix.digiDevice
                     index++;
                 }
                 // Clear all remaining records
-                for (; index < 12; index++)
+                for (; index < 11; index++)
                 {
                     this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)((byte)Register.MobileNetworkPreferred + 1 + index), new Byte[96]));
                 }
@@ -1258,14 +1258,14 @@ namespace Valnenix.digiDevice
             {
                 if (this.fileForwardingServer == null)
                 {
-                    byte[] data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.ServerConfiguration));
+                    byte[] data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.FileForwardingServer));
                     this.fileForwardingServer = new ServerConfiguration(data);
                 }
                 return this.fileForwardingServer;
             }
             set
             {
-                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)Register.ServerConfiguration, value.ToBytes()));
+                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)Register.FileForwardingServer, value.ToBytes()));
                 this.fileForwardingServer = value;
             }
         }

@@ -219,6 +219,7 @@ namespace Valnenix.digiDevice
         {
             devices.Add(device.ConnectionPath, device);
             OnDeviceConnected(new DeviceConnectionEventArgs(device));
+            DeviceIdentity identity = device.Identity; // read here: device_BatteryLow runs while a reply is taken
             device.BatteryLow += new EventHandler(device_BatteryLow);
         }
 

@@ -229,6 +229,7 @@ namespace Valnenix.digiDevice
         VUDownloadOptionDates = 0x14,
         FileForwardingInfo = 0x20,
         FileForwardingParameter = 0x21,
+        FileForwardingServer = 0x22, // not among Protocol's sections: the next one after file forwarding
         ServerConfiguration = 0x40,
         GlobalLANIP = 0x41,
         MobileNetwork = 0x42,
