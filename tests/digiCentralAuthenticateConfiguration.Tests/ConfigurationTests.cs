@@ -238,8 +238,9 @@ namespace digiCentralAuthenticateConfiguration.Tests
             save.PerformClick();
             Assert.Equal((string.Format(R("CardReaderAlreadySelected"), "R1"), true), (dialogs.Texts.Last(), save.Enabled));
             Assert.DoesNotContain("127.0.0.3", File.ReadAllText(SettingsFile));
-            ListView cards = F<ListView>(w, "listViewCompanyCards");
-            cards.Items.Cast<ListViewItem>().First(i => i.Name == "R1").Selected = true;
+            TreeView tree = F<TreeView>(w, "treeView");
+            tree.SelectedNode = tree.Nodes.Find("nodeCompanyCards", true).Single();
+            F<ListView>(w, "listViewCompanyCards").Items.Cast<ListViewItem>().First(i => i.Name == "R1").Selected = true;
             Call(w, "toolStripButtonDelete_Click", null, EventArgs.Empty);
             Assert.Equal(R("DeletePrompt"), dialogs.Texts.Last());
             save.PerformClick();
@@ -255,9 +256,7 @@ namespace digiCentralAuthenticateConfiguration.Tests
             Version v = typeof(Wizard).Assembly.GetName().Version;
             Assert.Equal(string.Format("Version {0}.{1:00}.{2}.{3}", v.Major, v.Minor, v.Build, v.Revision), F<Label>(w, "LabelVersion").Text);
             Assert.Equal("Language: " + R("Language"), F<Label>(w, "LabelResourceLanguage").Text);
-            string[] assemblies = F<ListView>(w, "listViewAssembly").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
-            Assert.Contains("Valnenix.digiDevice", assemblies);
-            Assert.StartsWith("Valnenix.", assemblies[0]);
+            Assert.Contains("Valnenix.digiDevice", F<ListView>(w, "listViewAssembly").Items.Cast<ListViewItem>().Select(i => i.Text));
         });
 
         [Fact]

@@ -87,6 +87,7 @@ namespace digiCentralAuthenticateConfiguration.Tests
                 catch (Exception e) { error = e is TargetInvocationException ? e.InnerException : e; }
                 finally
                 {
+                    Dialogs.End();
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
                         form.Dispose();
                 }
@@ -122,10 +123,11 @@ namespace digiCentralAuthenticateConfiguration.Tests
     /// <summary>
     /// Answers the modal dialogs opened on the creating thread: message boxes with the given
     /// answers in turn (OK when none is left), recording their texts; the program's own forms with
-    /// the handlers given to Then, in turn.
+    /// the handlers given to Then, in turn. A new instance ends the previous one.
     /// </summary>
     internal sealed class Dialogs
     {
+        private static System.Windows.Forms.Timer timer;
         public readonly List<string> Texts = new List<string>();
         private readonly Queue<DialogResult> answers;
         private readonly Queue<Action<Form>> handlers = new Queue<Action<Form>>();
@@ -134,10 +136,13 @@ namespace digiCentralAuthenticateConfiguration.Tests
         public Dialogs(params DialogResult[] answers)
         {
             this.answers = new Queue<DialogResult>(answers);
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            End();
+            timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += Tick;
             timer.Start();
         }
+
+        public static void End() => timer?.Dispose();
 
         public Dialogs Then(Action<Form> handler)
         {
@@ -147,9 +152,10 @@ namespace digiCentralAuthenticateConfiguration.Tests
 
         private void Tick(object sender, EventArgs e)
         {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !f.InvokeRequired);
-            if (top == null || !seen.Add(top))
+            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !f.InvokeRequired && !seen.Contains(f));
+            if (top == null)
                 return;
+            seen.Add(top);
             if (top.GetType().Assembly == typeof(Wizard).Assembly)
             {
                 handlers.Dequeue()(top);
