@@ -125,6 +125,38 @@ namespace digiCentralAuthenticateConfiguration.Tests
         });
 
         [Fact]
+        public void TestButtonsReachTheServerDirectlyAndThroughTheProxy() => Ui(() =>
+        {
+            Setup(registered: false);
+            Configure c = Show(new Configure());
+            F<TextBox>(c, "textBoxHostName").Text = "127.0.0.1";
+            NumericUpDown port = F<NumericUpDown>(c, "numericPortNumber");
+            port.Value = 4616;
+            var dialogs = new Dialogs();
+            Action testServer = () => Call(c, "buttonTestServer_Click", null, EventArgs.Empty);
+            Action testIdentification = () => Call(c, "buttonTestIdentification_Click", null, EventArgs.Empty);
+            testServer();
+            F<TextBox>(c, "textBoxID").Text = "ACC1";
+            F<TextBox>(c, "textBoxKey").Text = "KEY1";
+            testIdentification();
+            F<TextBox>(c, "textBoxKey").Text = "KEY2";
+            testIdentification();
+            port.Value = 4615;
+            testServer();
+            // The server's refusal of the unknown key, then the closed port.
+            Assert.Equal(new[] { R("TestSuccess"), R("TestSuccess"), "Unknown account", R("digiCentralConnectionFailed") }, dialogs.Texts);
+            port.Value = 4616;
+            Call(F<CheckBox>(c, "checkBoxUseProxy"), "OnClick", EventArgs.Empty);
+            F<RadioButton>(c, "radioButtonSOCKS5").Checked = true;
+            F<TextBox>(c, "textBoxProxyServer").Text = "127.0.0.1";
+            F<NumericUpDown>(c, "numericProxyPortNumber").Value = 1080;
+            F<TextBox>(c, "textBoxProxyUsername").Text = "valnenix-socks";
+            F<TextBox>(c, "textBoxProxyPassword").Text = "socks-pass";
+            testServer();
+            Assert.Equal(R("TestSuccess"), dialogs.Texts.Last());
+        });
+
+        [Fact]
         public void TestCardAcceptsTheCompanyCardAndRefusesTheDriverCard() => Ui(() =>
         {
             Setup(registered: false);
@@ -187,7 +219,11 @@ namespace digiCentralAuthenticateConfiguration.Tests
         [Fact]
         public void SaveStoresNetworkLoggingAndEditedCardsAndOffersARestart() => Ui(() =>
         {
-            Setup(registered: false, saved: s => s.CompanyCardSettings.Add(new CompanyCardSetting { AccountID = "A1", Key = "K1", CardReader = "Reader 1" }));
+            Setup(registered: false, saved: s =>
+            {
+                (s.HostName, s.PortNumber) = ("127.0.0.1", 4616);
+                s.CompanyCardSettings.Add(new CompanyCardSetting { AccountID = "A1", Key = "KEY1", CardReader = "Reader 1" });
+            });
             var dialogs = new Dialogs(DialogResult.No);
             Wizard w = Show(new Wizard());
             Button save = F<Button>(w, "buttonSave");
@@ -207,20 +243,21 @@ namespace digiCentralAuthenticateConfiguration.Tests
             row.Selected = true;
             dialogs.Then(f =>
             {
-                F<TextBox>(f, "textBoxID").Text = "A2";
+                F<TextBox>(f, "textBoxID").Text = "ACC1";
+                F<Button>(f, "buttonTestIdentification").PerformClick();
                 F<Button>(f, "buttonOK").PerformClick();
             });
             Call(w, "listViewCompanyCards_MouseDoubleClick", cards, new MouseEventArgs(MouseButtons.Left, 2, row.Bounds.X + 2, row.Bounds.Y + 2, 0));
-            Assert.Equal("A2", row.SubItems[1].Text);
+            Assert.Equal("ACC1", row.SubItems[1].Text);
             save.PerformClick();
-            Assert.Equal((R("SettingsChanged"), false), (dialogs.Texts.Single(), save.Enabled));
+            Assert.Equal((new[] { R("TestSuccess"), R("SettingsChanged") }, false), (dialogs.Texts.ToArray(), save.Enabled));
             ApplicationSettings.LoadSettings();
             ApplicationSettings s = ApplicationSettings.Default;
             Assert.Equal(("127.0.0.2", 5000, ProxyOptions.SOCKS4, false, true),
                 (s.HostName, s.PortNumber, s.UseProxy, s.LogSocketInstructionsReceived, s.LogReaderDataSent));
             // The rows of the connected readers were never edited, so only the saved card is kept.
             var card = (CompanyCardSetting)Assert.Single(s.CompanyCardSettings);
-            Assert.Equal(("A2", "K1", "Reader 1"), (card.AccountID, card.Key, card.CardReader));
+            Assert.Equal(("ACC1", "KEY1", "Reader 1"), (card.AccountID, card.Key, card.CardReader));
         });
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -77,11 +78,15 @@ namespace digiCentralAuthenticateConfiguration.Tests
             }
         }
 
-        /// <summary>Runs a test on its own UI thread, then disposes the forms it left open.</summary>
+        /// <summary>
+        /// Runs a test on the UI thread, then disposes the forms it left open. All tests share one
+        /// UI thread: Mono's timers stop firing in the modal loops of a later UI thread.
+        /// </summary>
         public static void Ui(Action test)
         {
             Exception error = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            Work.Add(() =>
             {
                 try { test(); }
                 catch (Exception e) { error = e is TargetInvocationException ? e.InnerException : e; }
@@ -90,13 +95,23 @@ namespace digiCentralAuthenticateConfiguration.Tests
                     Dialogs.End();
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
                         form.Dispose();
+                    done.Set();
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(180000), "the test's UI thread did not end");
+            Assert.True(done.Wait(180000), "the test did not end");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        private static readonly BlockingCollection<Action> Work = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
         }
 
         public static T Show<T>(T form) where T : Form
