@@ -250,7 +250,8 @@ namespace digiCentralAuthenticateConfiguration.Tests
             Call(w, "listViewCompanyCards_MouseDoubleClick", cards, new MouseEventArgs(MouseButtons.Left, 2, row.Bounds.X + 2, row.Bounds.Y + 2, 0));
             Assert.Equal("ACC1", row.SubItems[1].Text);
             save.PerformClick();
-            Assert.Equal((new[] { R("TestSuccess"), R("SettingsChanged") }, false), (dialogs.Texts.ToArray(), save.Enabled));
+            Assert.Equal(new[] { R("TestSuccess"), R("SettingsChanged") }, dialogs.Texts);
+            Assert.False(save.Enabled);
             ApplicationSettings.LoadSettings();
             ApplicationSettings s = ApplicationSettings.Default;
             Assert.Equal(("127.0.0.2", 5000, ProxyOptions.SOCKS4, false, true),

@@ -173,7 +173,8 @@ namespace digiCentralAuthenticateConfiguration.Tests
             seen.Add(top);
             if (top.GetType().Assembly == typeof(Wizard).Assembly)
             {
-                handlers.Dequeue()(top);
+                // Run later, not in this Tick: Mono does not tick a timer again while its Tick runs.
+                top.BeginInvoke(handlers.Dequeue(), top);
                 return;
             }
             // Mono's MessageBox keeps its text in a field; the ExceptionMessageBox in a label.
