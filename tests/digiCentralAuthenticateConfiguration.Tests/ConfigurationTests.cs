@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Management;
@@ -298,7 +299,7 @@ namespace digiCentralAuthenticateConfiguration.Tests
         });
 
         [Fact]
-        public void EventLogMarksTheDaysThatHaveALogFile() => Ui(() =>
+        public void EventLogMarksTheDaysThatHaveALogFileAndOpensThem() => Ui(() =>
         {
             Setup(registered: false);
             string folder = ApplicationSettings.Default.LogFolder;
@@ -310,6 +311,19 @@ namespace digiCentralAuthenticateConfiguration.Tests
             Assert.True(calendar.GetDateInfo(day).Single().BoldedDate);
             Assert.Empty(calendar.GetDateInfo(day.AddDays(1)));
             Assert.Equal((day, folder), (calendar.MinDate, F<LinkLabel>(w, "linkLabelLogFolder").Links[0].LinkData));
+            // The desktop's opener, here one that records what it is given.
+            string bin = Path.Combine(folder, "bin"), opened = Path.Combine(folder, "opened");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Call(w, "calendarEventLog_DayDoubleClick", calendar, new Pabo.Calendar.DayClickEventArgs(day.AddDays(1).ToShortDateString()));
+            Call(w, "calendarEventLog_DayDoubleClick", calendar, new Pabo.Calendar.DayClickEventArgs(day.ToShortDateString()));
+            var link = F<LinkLabel>(w, "linkLabelLogFolder").Links[0];
+            Call(w, "linkLabelLogFolder_LinkClicked", w, new LinkLabelLinkClickedEventArgs(link));
+            for (int i = 0; i < 50 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 2); i++)
+                Pump(100);
+            Assert.Equal(new[] { folder, Path.Combine(folder, day.ToString("yyyy-MM-dd") + ".log") }, File.ReadAllLines(opened).OrderBy(l => l.Length));
         });
 
         [Fact]

@@ -408,8 +408,11 @@ namespace digiCentralAuthenticateConfiguration
             if (File.Exists(filePath))
             {
                 // Starting a file path hands it to the Windows shell, which opens it in the
-                // program associated with .log files.
-                System.Diagnostics.Process.Start(filePath);
+                // program associated with .log files; Mono does not, so xdg-open does it there.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start("xdg-open", "\"" + filePath + "\"");
+                else
+                    System.Diagnostics.Process.Start(filePath);
             }
         }
 
@@ -689,8 +692,12 @@ namespace digiCentralAuthenticateConfiguration
         private void linkLabelLogFolder_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // LinkData holds the full log folder path added in ShowEventLogInfo, not the shortened
-            // text on screen. Starting a folder path opens it in the Windows shell.
-            System.Diagnostics.Process.Start((string)e.Link.LinkData);
+            // text on screen. Starting a folder path opens it in the Windows shell; Mono does not,
+            // so xdg-open does it there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + (string)e.Link.LinkData + "\"");
+            else
+                System.Diagnostics.Process.Start((string)e.Link.LinkData);
         }
 
         /// <summary>
