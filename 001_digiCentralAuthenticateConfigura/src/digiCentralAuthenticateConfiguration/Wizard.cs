@@ -408,11 +408,8 @@ namespace digiCentralAuthenticateConfiguration
             if (File.Exists(filePath))
             {
                 // Starting a file path hands it to the Windows shell, which opens it in the
-                // program associated with .log files; Mono does not, so xdg-open does it there.
-                if (Environment.OSVersion.Platform == PlatformID.Unix)
-                    System.Diagnostics.Process.Start("xdg-open", "\"" + filePath + "\"");
-                else
-                    System.Diagnostics.Process.Start(filePath);
+                // program associated with .log files.
+                OpenInShell(filePath);
             }
         }
 
@@ -692,12 +689,20 @@ namespace digiCentralAuthenticateConfiguration
         private void linkLabelLogFolder_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // LinkData holds the full log folder path added in ShowEventLogInfo, not the shortened
-            // text on screen. Starting a folder path opens it in the Windows shell; Mono does not,
-            // so xdg-open does it there.
+            // text on screen. Starting a folder path opens it in the Windows shell.
+            OpenInShell((string)e.Link.LinkData);
+        }
+
+        /// <summary>
+        /// Starts a file or folder path as the Windows shell does; Mono's Process.Start does not hand
+        /// a path on, so xdg-open opens it there.
+        /// </summary>
+        private static void OpenInShell(string path)
+        {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
-                System.Diagnostics.Process.Start("xdg-open", "\"" + (string)e.Link.LinkData + "\"");
+                System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\"");
             else
-                System.Diagnostics.Process.Start((string)e.Link.LinkData);
+                System.Diagnostics.Process.Start(path);
         }
 
         /// <summary>
