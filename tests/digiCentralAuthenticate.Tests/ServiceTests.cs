@@ -245,7 +245,7 @@ namespace digiCentralAuthenticate.Tests
         {
             Start("s6", "Card=ACC1,KEY1," + Company + ";InactivityTimeout=3");
 
-            WaitFor(() => Output, "account ACC1 accepted", 2);
+            WaitFor(() => Log("s6"), "Connected to digiCentral.", 2);
             string log = Log("s6");
             Assert.InRange(log.IndexOf("Inactivity timeout reached; disconnecting."), log.IndexOf("Listening..."), log.LastIndexOf("Connected to digiCentral."));
         }
