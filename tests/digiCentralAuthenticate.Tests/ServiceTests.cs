@@ -245,9 +245,11 @@ namespace digiCentralAuthenticate.Tests
         {
             Start("s6", "Card=ACC1,KEY1," + Company + ";InactivityTimeout=3");
 
+            // The timer logs its disconnect after closing, so the reconnect may stand before that line.
+            WaitFor(() => Log("s6"), "Inactivity timeout reached; disconnecting.");
             WaitFor(() => Log("s6"), "Connected to digiCentral.", 2);
             string log = Log("s6");
-            Assert.InRange(log.IndexOf("Inactivity timeout reached; disconnecting."), log.IndexOf("Listening..."), log.LastIndexOf("Connected to digiCentral."));
+            Assert.InRange(log.IndexOf("Inactivity timeout reached; disconnecting."), log.IndexOf("Listening..."), log.Length);
         }
 
         // What SetCardHost throws when the server answers with reply (null: not at all).
