@@ -32,8 +32,12 @@ namespace Valnenix.Files
                 switch (item.Key)
                 {
                     case 0x01: 
+                    case 0x21:
+                    case 0x31:
                         break;
                     case 0x02:
+                    case 0x22:
+                    case 0x32:
                         result.SetRange(4, ByteArray.FromUInt16(item.Value.Occurrences));
                         break;
                     default:

@@ -5,7 +5,8 @@
  * languages, firmware version (with backup, restore, upload and reboot), clock, display, battery,
  * WiFi networks in reach, the download log, the last downloads list, and a file system (the SD one
  * with 512-byte pages, or the original one of 64 KB blocks of 256-byte pages) holding the files of
- * the --files folder as the device's own downloads.
+ * the --files folder as the device's own downloads (an uploaded driver card or vehicle unit is listed on the
+ * SD one by what its own bytes hold).
  */
 using System;
 using System.Collections.Generic;
@@ -362,6 +363,7 @@ namespace DeviceStandIn
                     StoredFile typed = Find(U16(d, 0));
                     typed.Type = d[2];
                     typed.Complete = true;
+                    if (typed.Type == 1 || typed.Type == 3) typed.Name = Fit(typed.Type == 3 ? VUName(typed.Data) : CardName(typed.Data), 120);
                     return new byte[0];
                 case 0x95: Find(U16(d, 0)).Archived = d[2] != 0; return new byte[0];
                 case 0x91: Delete(Find(U16(d, 0))); return new byte[0];
@@ -428,12 +430,12 @@ namespace DeviceStandIn
             throw new InvalidDataException("driver card image without EF 0520");
         }
 
-        // SD: card number (16), surname and first names (36 each, code page first).
+        // SD: card number (16), surname and first names (36 each, code page first, kept without trailing blanks).
         // Original: card number (14), 0, surname and first names (code page first, 41).
         private byte[] CardName(byte[] card)
         {
             int id = CardIdentification(card);
-            if (!original) return card.Skip(id + 1).Take(16).Concat(card.Skip(id + 65).Take(72)).ToArray();
+            if (!original) return Concat(card.Skip(id + 1).Take(16).ToArray(), Unpadded(card, id + 65, 36), Unpadded(card, id + 101, 36));
             string holder = Text(card, id + 66, 35) + " " + Text(card, id + 102, 35);
             return Concat(card.Skip(id + 1).Take(14).ToArray(), new byte[] { 0, 1 }, Encoding.ASCII.GetBytes(holder));
         }
@@ -473,6 +475,7 @@ namespace DeviceStandIn
         }
 
         private static byte[] Concat(params byte[][] parts) { return parts.SelectMany(p => p).ToArray(); }
+        private static byte[] Unpadded(byte[] data, int offset, int length) { return Fit(data.Skip(offset).Take(length).Reverse().SkipWhile(b => b == 0x20).Reverse().ToArray(), length); }
         private static byte[] Fit(byte[] data, int length) { byte[] r = new byte[length]; Array.Copy(data, r, Math.Min(length, data.Length)); return r; }
         private static string Text(byte[] data, int offset, int length) { return Encoding.GetEncoding("iso-8859-1").GetString(data, offset, length).TrimEnd(' ', '\0'); }
         private static int U16(byte[] d, int o) { return d[o] << 8 | d[o + 1]; }

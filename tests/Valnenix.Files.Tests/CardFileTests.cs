@@ -155,6 +155,7 @@ namespace Valnenix.Files.Tests
             Assert.Equal(T(600), vu.Take(4));
             Assert.Equal("B-XY 123", ByteArray.ToString(C(new[] { vu[17] }, vu.Subbyte(4, 13)), 0, 14).Trim());
             Assert.Equal(H("80 03 04 05 00 0002"), vu.Subbyte(18, 7));
+            Assert.Equal(H("80 23 24 25 00 0002"), new TachographFile(VuG2).GetDeviceFileHeader().Subbyte(18, 7));
         }
     }
 }

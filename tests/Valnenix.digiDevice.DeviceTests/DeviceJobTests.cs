@@ -83,6 +83,8 @@ namespace Valnenix.digiDevice.DeviceTests
                 Assert.Equal(new[] { Types.DriverCard, Types.VehicleUnit }, files.Select(f => f.Type).ToArray());
                 Assert.Equal(new[] { Card.Length, Vu.Length }, files.Select(f => f.Length));
                 Assert.Equal("B-XY 123", files[1].Name);
+                Assert.Equal(fs == "sd" ? new[] { "DF00000012345600 Mustermann Max", "WDB9634031L123456 B-XY 123" } : new[] { "DF000000123456 Mustermann Max", " B-XY 123" },
+                    files.Select(f => f.Identification + " " + f.Name));
                 Assert.True(d.IsArchiveRequired);
 
                 var progress = new List<int>();
@@ -126,6 +128,7 @@ namespace Valnenix.digiDevice.DeviceTests
                 DirectoryListItem item = d.DirectoryList.Single(f => f.FileID == id);
                 Assert.Equal(3, d.DirectoryList.Count());
                 Assert.Equal(Types.DriverCard, item.Type);
+                if (fs == "sd") Assert.Equal("DF00000012345600 Mustermann Max", item.Identification + " " + item.Name);
                 Assert.Equal(Card, d.DownloadFile(item));
             }
         }

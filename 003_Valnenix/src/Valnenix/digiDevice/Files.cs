@@ -14,9 +14,9 @@ namespace Valnenix.digiDevice
 	{
 		#region Variables
 
-		private string name;
+		private string name = "";
 		private byte contents = 0;
-		private string identification;
+		private string identification = "";
 
 		#endregion
 
