@@ -442,11 +442,18 @@ namespace DeviceStandIn
 
         // SD: registration (14, code page first), VIN (17), TREPs, days of activity.
         // Original: registration (13), its code page, 0x80 (TREP list follows), TREPs, days.
+        // VIN at vid, registration (code page first) at reg: in G1 at fixed places of 7601, in G2 in
+        // the record arrays 0A and 0B (G2v2: 24, nation first) of the overview.
         private byte[] VUName(byte[] vu)
         {
-            int vid = 2 + 194 + 194;
-            if (!original) return Concat(vu.Skip(vid + 18).Take(14).ToArray(), vu.Skip(vid).Take(17).ToArray());
-            return Concat(vu.Skip(vid + 19).Take(13).ToArray(), new byte[] { vu[vid + 18], 0x80 });
+            int vid = 2 + 194 + 194, reg = vid + 18;
+            for (int i = 2; vu[1] != 0x01 && i + 5 <= vu.Length && vu[i] != 0x76; i += 5 + (vu[i + 1] << 8 | vu[i + 2]) * (vu[i + 3] << 8 | vu[i + 4]))
+            {
+                if (vu[i] == 0x0A) vid = i + 5;
+                if (vu[i] == 0x0B || vu[i] == 0x24) reg = i + 5 + (vu[i] == 0x24 ? 1 : 0);
+            }
+            if (!original) return Concat(vu.Skip(reg).Take(14).ToArray(), vu.Skip(vid).Take(17).ToArray());
+            return Concat(vu.Skip(reg + 1).Take(13).ToArray(), new byte[] { vu[reg], 0x80 });
         }
 
         #endregion
