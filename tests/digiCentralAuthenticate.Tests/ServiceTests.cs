@@ -203,6 +203,18 @@ namespace digiCentralAuthenticate.Tests
             Assert.True(Count(Output, "account ACC9 refused") >= 2, Output);
         }
 
+        // A NAK makes the service connect again; the new connection then reads each frame once.
+        private static TcpClient AcceptAfterNak(TcpListener peer, NetworkStream stream)
+        {
+            stream.ReadTimeout = 10000;
+            Assert.Equal(0x44, ReadFrame(stream)[1]);
+            stream.Write(Frame(0xA0), 0, 5);
+            Thread.Sleep(500);
+            stream.Write(Frame(0xAF), 0, 5);
+            Assert.True(peer.Server.Poll(20000000, SelectMode.SelectRead));
+            return peer.AcceptTcpClient();
+        }
+
         [Fact]
         public void S5_CardProblemsReachTheServer_FailedApduAnsweredWithAE()
         {
@@ -217,12 +229,16 @@ namespace digiCentralAuthenticate.Tests
             Assert.True(peer.Server.Poll(20000000, SelectMode.SelectRead));
             try
             {
-                using (TcpClient connection = peer.AcceptTcpClient())
+                using (TcpClient nak = peer.AcceptTcpClient())
+                using (TcpClient connection = AcceptAfterNak(peer, nak.GetStream()))
                 {
                     NetworkStream stream = connection.GetStream();
                     stream.ReadTimeout = 10000;
                     Assert.Equal(0x44, ReadFrame(stream)[1]);
                     stream.Write(Frame(0xA0), 0, 5);
+                    Thread.Sleep(500);
+                    stream.Write(Frame(0x99), 0, 5);
+                    Assert.Equal(0xAF, ReadFrame(stream)[1]);
                     InsertCard(0, "none");
                     byte[] apdu = Frame(0x4C, 0x00, 0xB0, 0x00, 0x00, 0x05);
                     stream.Write(apdu, 0, apdu.Length);

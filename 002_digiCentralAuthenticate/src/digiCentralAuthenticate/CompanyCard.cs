@@ -279,7 +279,7 @@ namespace digiCentralAuthenticate
                             BeginReceive(0, 1, LocateHeader);
                             return;
                         }
-                        BeginReceive(insertPos, buffer.Length - insertPos, ReceiveData);
+                        BeginReceive(insertPos, 4 + contentLength + 1 - insertPos, ReceiveData);
                     }
                     else
                     {
@@ -317,14 +317,15 @@ namespace digiCentralAuthenticate
                     {
                         Array.Resize(ref buffer, receiveTotalByteCount);
                         Log.WriteSocketDataReceived(buffer);
-                        ProcessReceived();
-
-                        Clear();
-                        BeginReceive(0, 1, LocateHeader);
+                        if (ProcessReceived())
+                        {
+                            Clear();
+                            BeginReceive(0, 1, LocateHeader);
+                        }
                     }
                     else
                     {
-                        BeginReceive(insertPos, buffer.Length - insertPos, ReceiveData);
+                        BeginReceive(insertPos, receiveTotalByteCount - insertPos, ReceiveData);
                     }
                 }
                 else
@@ -340,12 +341,13 @@ namespace digiCentralAuthenticate
             }
         }
 
-        private void ProcessReceived()
+        // False when it connected again, which listens on the new connection.
+        private bool ProcessReceived()
         {
             if (!Packet.CheckChecksum(buffer))
             {
                 Send(new Instruction(0xAC, new byte[] { Packet.GetChecksum(ByteArray.Subbyte(buffer, 0, buffer.Length - 1)) }).ToBytes());
-                return;
+                return true;
             }
 
             try
@@ -367,7 +369,7 @@ namespace digiCentralAuthenticate
                         break;
                     case 0xAF: // NAK
                         AttemptConnect();
-                        break;
+                        return false;
                     default:
                         Send(new Instruction(0xAF).ToBytes());
                         break;
@@ -390,6 +392,7 @@ namespace digiCentralAuthenticate
                 Send(new Instruction(0xAE, fData.ToBytes()).ToBytes());
                 cardReader = null;
             }
+            return true;
         }
 
         private bool IsCardAvailable()
@@ -539,6 +542,7 @@ namespace digiCentralAuthenticate
                 }
                 catch 
                 {
+                    lastException = null;
                 }
             }
             Log.WriteLine(ex.Message);
