@@ -42,13 +42,14 @@ namespace Valnenix.Files {
             }
 
             if (current == -1) {
-                if (ByteArray.ToUInt16(activityDailyRecords, 2) == 0) {
+                if (ByteArray.ToUInt16(activityDailyRecords, activityPointerOldestRecord + 2) == 0) {
                     return false;
                 }
                 current = activityPointerOldestRecord;
             } else {
-                int recordLength = ByteArray.ToUInt16(activityDailyRecords, current + 2);
-                current += recordLength;
+                // The buffer is cyclic: a record may run on from its end to its start.
+                int recordLength = ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), current + 2);
+                current = (current + recordLength) % activityDailyRecords.Length;
             }
 
             return true;
@@ -59,11 +60,11 @@ namespace Valnenix.Files {
         }
 
         private ActivityDailyRecord GetActivityDailyRecord(int pointer) {
-            int recordLength = ByteArray.ToUInt16(activityDailyRecords, pointer + 2);
+            int recordLength = ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), pointer + 2);
             if (recordLength == 0) {
                 return null;
             }
-            return new ActivityDailyRecord(ByteArray.Subbyte(activityDailyRecords, pointer, recordLength));
+            return new ActivityDailyRecord(ByteArray.Subbyte(ByteArray.Concat(activityDailyRecords, activityDailyRecords), pointer, recordLength));
         }
     }
 }

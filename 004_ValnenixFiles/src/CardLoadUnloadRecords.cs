@@ -34,7 +34,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CardLoadUnloadRecord Newest
-        { get { return InnerList[this.loadUnloadPointerNewestRecord]; } }
+        { get { return new CardLoadUnloadRecord(ByteArray.Subbyte(GetBytes(), 2 + 20 * this.loadUnloadPointerNewestRecord, 20)); } }
     }
 
     /// <summary>CardLoadUnloadRecord</summary>

@@ -32,7 +32,7 @@ namespace Valnenix.Files
 
         /// <summary>Enregistrement le plus récent des autés GNSS.</summary>
         public GNSSAuthStatusAccumulatedDrivingRecord Newest
-        { get { return InnerList[this.gnssAuthAccumulatedDrivingPointerNewestRecord]; } }
+        { get { return new GNSSAuthStatusAccumulatedDrivingRecord(ByteArray.Subbyte(GetBytes(), 2 + 5 * this.gnssAuthAccumulatedDrivingPointerNewestRecord, 5)); } }
     }
 
     /// <summary>GNSS Authentication record.</summary>

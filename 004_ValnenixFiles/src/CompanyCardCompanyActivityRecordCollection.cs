@@ -36,7 +36,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CompanyActivityRecord Newest
-        { get { return this[companyPointerNewestRecord]; } }
+        { get { return new CompanyActivityRecord(ByteArray.Subbyte(GetBytes(), 2 + 46 * companyPointerNewestRecord, 46)); } }
     }
     
     /// <summary>

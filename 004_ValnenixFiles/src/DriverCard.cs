@@ -200,7 +200,7 @@ namespace Valnenix.Files
 		{
 			get
 			{
-				return NationAlpha.GetNationAlpha(DriverCardIdentification.cardIssuingMemberState);
+				return DriverCardIdentification != null ? NationAlpha.GetNationAlpha(DriverCardIdentification.cardIssuingMemberState) : "";
 			}
 		}
 
@@ -208,7 +208,7 @@ namespace Valnenix.Files
 		{
 			get
 			{
-				ActivityDailyRecord newest = ActivityDailyRecords.Newest;
+				ActivityDailyRecord newest = ActivityDailyRecords?.Newest;
 				if (newest == null)
 				{
 					return TimeReal.MinValue;
@@ -243,19 +243,19 @@ namespace Valnenix.Files
 					list.Add("C");
 					list.Add(downloadDate.ToString("yyyyMMdd"));
 					list.Add(downloadDate.ToString("HHmm"));
-					list.Add(CardHolderFirstNames.Substring(0, 1));
+					list.Add(string.IsNullOrEmpty(CardHolderFirstNames) ? "" : CardHolderFirstNames.Substring(0, 1));
 					list.Add(CardHolderSurname.TrimEnd());
 					list.Add(this.CardNumber.ToString());
 					return string.Join("_", list.ToArray()) + ".ddd";
 				case 1:
-					list.Add(NationAlpha.GetNationAlpha(this.DriverCardIdentification.cardIssuingMemberState).PadRight(3, '_'));
+					list.Add(CardIssuingMemberStateAlpha.PadRight(3, '_'));
 					list.Add(this.CardNumber.driverIdentification);
 					list.Add(downloadDate.ToString("yyMMddHHmm"));
 					return string.Join("", list.ToArray()) + ".c1b";
 				case 2:
 					list.Add("C");
 					list.Add(this.CardNumber.ToString());
-					list.Add(NationAlpha.GetNationAlpha(this.DriverCardIdentification.cardIssuingMemberState));
+					list.Add(CardIssuingMemberStateAlpha);
 					list.Add(downloadDate.ToString("yyyyMMdd_HHmm"));
 					return string.Join("_", list.ToArray()) + ".tgd";
 				default:

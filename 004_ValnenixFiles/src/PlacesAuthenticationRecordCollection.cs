@@ -15,7 +15,7 @@ public class PlacesAuthenticationRecordCollection : DataModelCollection<PlaceAut
     }
     public PlaceAuthStatusRecord Newest {
         get {
-            return InnerList[placeAuthPointerNewestRecord];
+            return new PlaceAuthStatusRecord(GetBytes().Subbyte(2 + 5 * placeAuthPointerNewestRecord, 5));
         }
     }
 }

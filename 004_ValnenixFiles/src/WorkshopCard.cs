@@ -68,14 +68,16 @@ namespace Valnenix.Files
 
         public string CardIssuingMemberStateAlpha
         {
-            get => NationAlpha.GetNationAlpha(this.WorkshopCardIdentification.cardIssuingMemberState);
+            get => this.WorkshopCardIdentification == null
+                ? ""
+                : NationAlpha.GetNationAlpha(this.WorkshopCardIdentification.cardIssuingMemberState);
         }
 
         public TimeReal LastActivity
         {
             get
             {
-                ActivityDailyRecord activityDailyRecord = this.ActivityDailyRecords.Newest;
+                ActivityDailyRecord activityDailyRecord = this.ActivityDailyRecords?.Newest;
                 if (activityDailyRecord == null)
                 {
                     return TimeReal.MinValue;
@@ -115,20 +117,20 @@ namespace Valnenix.Files
                     filename.Add(downloadDate.ToString("yyyyMMdd"));
                     filename.Add(downloadDate.ToString("HHmm"));
                     // use initial of first name and surname
-                    filename.Add(this.CardHolderFirstNames.Substring(0, 1));
-                    filename.Add(CardHolderSurname.TrimEnd());
+                    filename.Add(string.IsNullOrEmpty(this.CardHolderFirstNames) ? "" : this.CardHolderFirstNames.Substring(0, 1));
+                    filename.Add(CardHolderSurname?.TrimEnd());
                     filename.Add(CardNumber.ToString());
                     return string.Join("_", filename.ToArray()) + ".ddd";
                 // Regulation
                 case 1:
-                    filename.Add(NationAlpha.GetNationAlpha(this.WorkshopCardIdentification.cardIssuingMemberState).PadRight(3, '_'));
+                    filename.Add(CardIssuingMemberStateAlpha.PadRight(3, '_'));
                     filename.Add(CardNumber.ownerIdentification);
                     filename.Add(downloadDate.ToString("yyMMddHHmm"));
                     return string.Join("", filename.ToArray()) + ".c1b";
                 case 2:
                     filename.Add("C");
                     filename.Add(CardNumber.ToString());
-                    filename.Add(NationAlpha.GetNationAlpha(this.WorkshopCardIdentification.cardIssuingMemberState));
+                    filename.Add(CardIssuingMemberStateAlpha);
                     filename.Add(downloadDate.ToString("yyyyMMdd_HHmm"));
                     return string.Join("_", filename.ToArray()) + ".tgd";
             }

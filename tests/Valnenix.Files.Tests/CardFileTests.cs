@@ -87,6 +87,17 @@ namespace Valnenix.Files.Tests
         }
 
         [Fact]
+        public void NewestRecordIsTheOneInThePointersSlot()
+        {
+            ControlActivityRecordCollection none = (ControlActivityRecordCollection)new TachographFile(Card(false, 0, "0002", 0, Z(25), "0501", 0, H("03 0000 0001"),
+                "050C", 0, C(H("0000"), Z(46)))).GetDataModel("050C", 0);
+            Assert.Equal(TimeReal.MinValue, none.Newest.controlTime);
+            TachographFile g2 = new TachographFile(Card(false, 0, "0002", 0, Z(25), "0501", 2, H("01 0100 0C 18 0040 0054 0070 00C8 0038 00C8"),
+                "0530", 2, C(H("0001"), Z(5), T(20), H("01"))));
+            Assert.Equal((TimeReal)Day.AddMinutes(20), ((CardLoadTypeEntriesRecordCollection)g2.GetDataModel("0530", 2)).Newest.timeStamp);
+        }
+
+        [Fact]
         public void CompanyCardGivesItsCompanyAndActivities()
         {
             TachographFile tf = new TachographFile(CompanyG2);
@@ -139,6 +150,13 @@ namespace Valnenix.Files.Tests
             Assert.Equal("S_20240507_0809_B-XY 123_WDB9634031L123456.ddd", new TachographFile(VuSpecial).GetFileName(date, 0));
             Assert.Equal("C_20240507_0809_K_Kontrolle_DC00000000777000.ddd", new TachographFile(ControlG1).GetFileName(date, 0));
             Assert.Equal("D__DK000000005552405070809.c1b", new TachographFile(CompanyG2).GetFileName(date, 1));
+            // Without identification or activities the names stay whole.
+            TachographFile bare = new TachographFile(Card(false, 0, "0002", 0, Z(25), "0501", 0, H("01 0000 0C 18 0040 0054 70")));
+            Assert.Equal(new[] { "C_20240507_0809___.ddd", "___2405070809.c1b", "C___20240507_0809.tgd", "", TimeReal.MinValue.ToString() },
+                Enumerable.Range(0, 3).Select(c => bare.GetFileName(date, c)).Concat(new[] { bare.DriverCard.CardIssuingMemberStateAlpha, bare.DriverCard.LastActivity.ToString() }));
+            TachographFile workshop = new TachographFile(Card(false, 0, "0002", 0, Z(25), "0501", 0, H("02 0000 03 06 0040 0004 06 0F")));
+            Assert.Equal(new[] { "C_20240507_0809___.ddd", "___2405070809.c1b", TimeReal.MinValue.ToString() },
+                Enumerable.Range(0, 2).Select(c => workshop.GetFileName(date, c)).Concat(new[] { workshop.WorkshopCard.LastActivity.ToString() }));
             Assert.Null(new TachographFile(DriverG1).GetFileName(date, 3));
             Assert.Null(new TachographFile(Key).GetFileName(date, 0));
         }
