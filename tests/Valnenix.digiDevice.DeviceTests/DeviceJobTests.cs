@@ -272,8 +272,8 @@ namespace Valnenix.digiDevice.DeviceTests
                 WiFiConnections wifis = d.WiFiConnections;
                 wifis.Add(new WiFiConnection { SSID = "Depot", Encryption = Encryption.WPA2_AES, Passphrase = "wifi pass phrase" });
                 d.WiFiConnections = wifis;
-                d.WiFiAccessPoints.Replace(2, new WiFiConnection { SSID = "Yard", Passphrase = "yard key" }, new LANConnection(),
-                    new ServerConfiguration { HostName = "10.0.0.1" }, new ProxyServer { HostName = "p", Password = "pp" });
+                d.WiFiAccessPoints.Replace(2, new WiFiConnection { Passphrase = "yard key", SSID = "Yard" }, new LANConnection(),
+                    new ServerConfiguration { HostName = "10.0.0.1" }, new ProxyServer { Password = "pp", HostName = "p" });
                 d.MobileNetwork = new MobileNetwork { Name = "Net", APN = "internet", User = "u", PWD = "p", PIN = "1234" };
                 MobileNetworks networks = d.MobileNetworks;
                 networks.Clear();

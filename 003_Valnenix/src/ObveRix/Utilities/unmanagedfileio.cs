@@ -65,5 +65,8 @@ namespace ObveRix.Utilities
 
         [DllImport("kernel32.dll", SetLastError=true)]
         public static extern bool CancelIo(SafeFileHandle hFile);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool CancelIoEx(SafeFileHandle hFile, IntPtr lpOverlapped);
     }
 }

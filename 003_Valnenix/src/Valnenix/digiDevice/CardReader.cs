@@ -411,6 +411,7 @@ namespace Valnenix.digiDevice
             connection.RequestTimeout = 30;
             if (Identity.Connectivity != ConnectivityTypes.WiFi)
             {
+                connection.RequestTimeout = connection.DefaultRequestTimeout;
                 exception = null;
                 return SelfTestResult.NotSupported;
             }
@@ -512,8 +513,15 @@ namespace Valnenix.digiDevice
         {
             WiFiScanInfoCollection ret = new WiFiScanInfoCollection();
             connection.RequestTimeout = 600;
-            byte[] data = connection.ExecuteCommand(Protocol.WiFiScan());
-            connection.RequestTimeout = connection.DefaultRequestTimeout;
+            byte[] data;
+            try
+            {
+                data = connection.ExecuteCommand(Protocol.WiFiScan());
+            }
+            finally
+            {
+                connection.RequestTimeout = connection.DefaultRequestTimeout;
+            }
 
             string info = Encoding.ASCII.GetString(data, 0, data.Length);
             string[] lines = info.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);

@@ -154,6 +154,7 @@ namespace Valnenix.digiDevice
                 }
                 catch (Exception Ex)
                 {
+                    connection.Disconnect();
                     MessageBox.Show(Ex.Message);
                     return null;
                 }

@@ -136,6 +136,7 @@ namespace Valnenix.digiDevice
             IntPtr devBroadcastDeviceInterfaceBuffer = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(dbdi, devBroadcastDeviceInterfaceBuffer, true);
             IntPtr handle = RegisterDeviceNotification(MessageEvents.WindowHandle, devBroadcastDeviceInterfaceBuffer, DEVICE_NOTIFY_WINDOW_HANDLE);
+            Marshal.FreeHGlobal(devBroadcastDeviceInterfaceBuffer);
             return handle;
         }
 

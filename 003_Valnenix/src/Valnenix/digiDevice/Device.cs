@@ -937,8 +937,14 @@ namespace Valnenix.digiDevice
             {
                 case FileSystem.Original:
                     this.connection.RequestTimeout = 10 * 60;
-                    this.connection.ExecuteCommand(Protocol.OriginalDeleteAllFiles());
-                    this.connection.RequestTimeout = this.connection.DefaultRequestTimeout;
+                    try
+                    {
+                        this.connection.ExecuteCommand(Protocol.OriginalDeleteAllFiles());
+                    }
+                    finally
+                    {
+                        this.connection.RequestTimeout = this.connection.DefaultRequestTimeout;
+                    }
                     break;
 
                 case FileSystem.SD:
@@ -984,6 +990,7 @@ namespace Valnenix.digiDevice
                 case FileSystem.SD:
                     this.connection.ExecuteCommand(Protocol.SDFileArchived((ushort)fileID, (Bit)((status & Status.Archived) == Status.Archived)));
                     this.directoryList = null;
+                    this.unarchivedFiles = null;
                     break;
 
                 default:
@@ -1184,6 +1191,7 @@ namespace Valnenix.digiDevice
                 {
                     this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)((byte)Register.MobileNetworkPreferred + 1 + index), new Byte[96]));
                 }
+                this.mobileNetworks = null;
             }
         }
 

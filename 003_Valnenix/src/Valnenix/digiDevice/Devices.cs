@@ -25,8 +25,11 @@ namespace Valnenix.digiDevice
             {
                 index = -1;
                 this.collection = collection;
-                keys = new string[collection.Keys.Count];
-                collection.Keys.CopyTo(keys, 0);
+                lock (collection)
+                {
+                    keys = new string[collection.Keys.Count];
+                    collection.Keys.CopyTo(keys, 0);
+                }
             }
 
             object IEnumerator.Current
@@ -38,7 +41,7 @@ namespace Valnenix.digiDevice
             {
                 get
                 {
-                    if (index == -1 || index > collection.Count)
+                    if (index == -1 || index > keys.Length)
                         throw new IndexOutOfRangeException("Enumerator not started.");
                     else
                         return current;
@@ -47,14 +50,15 @@ namespace Valnenix.digiDevice
 
             public bool MoveNext()
             {
-                if (index < collection.Count - 1)
+                if (index < keys.Length - 1)
                 {
                     index++;
-                    current = (Device)collection[keys[index]];
+                    lock (collection)
+                        current = (Device)collection[keys[index]];
                     return true;
                 }
 
-                index = collection.Count;
+                index = keys.Length;
                 return false;
             }
 
@@ -115,8 +119,11 @@ namespace Valnenix.digiDevice
         {
             get
             {
-                if (devices.Contains(connectionPath))
-                    return (Device)devices[connectionPath];
+                lock (devices)
+                {
+                    if (devices.Contains(connectionPath))
+                        return (Device)devices[connectionPath];
+                }
                 return null;
             }
         }
@@ -217,7 +224,8 @@ namespace Valnenix.digiDevice
 
         private void AddDevice(Device device)
         {
-            devices.Add(device.ConnectionPath, device);
+            lock (devices)
+                devices.Add(device.ConnectionPath, device);
             OnDeviceConnected(new DeviceConnectionEventArgs(device));
             DeviceIdentity identity = device.Identity; // read here: device_BatteryLow runs while a reply is taken
             device.BatteryLow += new EventHandler(device_BatteryLow);
@@ -225,7 +233,8 @@ namespace Valnenix.digiDevice
 
         private void RemoveDevice(Device device)
         {
-            devices.Remove(device.ConnectionPath);
+            lock (devices)
+                devices.Remove(device.ConnectionPath);
             OnDeviceDisconnected(new DeviceConnectionEventArgs(device));
             device.Close();
         }

@@ -67,11 +67,25 @@ namespace Valnenix.digiDevice
         }
 
         public Encryption Encryption { get; set; }
-        public string SSID { get; set; }
+        private string ssid;
+        public string SSID
+        {
+            get { return ssid; }
+            set
+            {
+                // The passphrase's key is the SSID's first byte: what Passphrase encrypted is encrypted again
+                // with the new one (not a PassphraseEncrypted read from XML before the SSID).
+                string passphrase = PassphraseEncrypted != null && PassphraseEncrypted == passphraseEncrypted ? Passphrase : null;
+                ssid = value;
+                if (passphrase != null)
+                    Passphrase = passphrase;
+            }
+        }
         public PassphraseFormat PassphraseFormat { get; set; }
 
         [XmlElement("Passphrase")]
         public byte[] PassphraseEncrypted;
+        private byte[] passphraseEncrypted;
 
         [XmlIgnore]
         public string Passphrase
@@ -92,7 +106,7 @@ namespace Valnenix.digiDevice
                 b = new STU.ByteArray(256);
                 b.SetRange(0, STU.ByteArray.FromIA5String(value));
                 byte[] raw = b.ToBytes();
-                PassphraseEncrypted = Data.Encrypt(raw, key);
+                PassphraseEncrypted = passphraseEncrypted = Data.Encrypt(raw, key);
             }
         }
 

@@ -52,7 +52,7 @@ namespace Valnenix.digiDevice
 						var b = new byte[14];
 						b[0] = name[13];
 						Array.Copy(name, 0, b, 1, 13);
-						this.name = ByteArray.ToString(b, 0, 13);
+						this.name = ByteArray.ToString(b, 0, 14);
 					}
 					else
 					{

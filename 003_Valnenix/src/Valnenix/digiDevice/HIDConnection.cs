@@ -113,6 +113,8 @@ namespace Valnenix.digiDevice
             {
                 byte[] inBuffer = (byte[])ar.AsyncState;
                 fileStream.EndRead(ar);
+                if (inBuffer != readBuffer)
+                    return; // a read of an earlier, timed-out command
 
                 int chunkLength = inBuffer[1];
                 Array.Copy(inBuffer, 2, received, insertPos, chunkLength);
@@ -136,12 +138,14 @@ namespace Valnenix.digiDevice
             }
             catch (Exception e)
             {
-                receiveError = new SendFailureException(e);
+                if (ar.AsyncState == readBuffer)
+                    receiveError = new SendFailureException(e);
             }
         }
 
         private bool receiveCompleted;
         private Exception receiveError;
+        private byte[] readBuffer;
 
         private void WaitForResponse()
         {
@@ -151,6 +155,7 @@ namespace Valnenix.digiDevice
             receiveError = null;
             timeout = DateTime.Now.AddSeconds(RequestTimeout);
             byte[] inBuffer = new byte[65];
+            readBuffer = inBuffer;
             fileStream.BeginRead(inBuffer, 0, inBuffer.Length, ReadResponse, inBuffer);
 
             while (true)
@@ -163,8 +168,8 @@ namespace Valnenix.digiDevice
 
                 if (DateTime.Now > timeout)
                 {
-                    // Cancel the read operation. (AcknowledgeTimeoutException)
-                    UnmanagedFileIO.CancelIo(handle);
+                    // Cancel the read operation, also one re-armed on a pool thread. (AcknowledgeTimeoutException)
+                    UnmanagedFileIO.CancelIoEx(handle, IntPtr.Zero);
                     throw new AcknowledgeTimeoutException();
                 }
 

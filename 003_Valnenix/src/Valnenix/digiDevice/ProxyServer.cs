@@ -49,7 +49,21 @@ namespace Valnenix.digiDevice
         /// <summary>
         /// Gets or sets the name of the proxy server.
         /// </summary>
-        public string HostName { get; set; }
+        public string HostName
+        {
+            get { return hostName; }
+            set
+            {
+                // The password's key is the host name's first byte: what Password encrypted is encrypted again
+                // with the new one (not a PasswordEncrypted read from XML before the host name).
+                string password = PasswordEncrypted != null && PasswordEncrypted == passwordEncrypted ? Password : null;
+                hostName = value;
+                if (password != null)
+                    Password = password;
+            }
+        }
+        private string hostName;
+        private byte[] passwordEncrypted;
         /// <summary>
         /// Gets or sets the port number that handles the proxy connection.
         /// </summary>
@@ -80,7 +94,7 @@ namespace Valnenix.digiDevice
                 byte key = hostname.Length > 0 ? hostname[0] : ((byte)0);
                 ByteArray data = new ByteArray(256);
                 data.SetRange(0, ByteArray.FromIA5String(value));
-                this.PasswordEncrypted = Data.Encrypt(data.ToBytes(), key);
+                this.PasswordEncrypted = this.passwordEncrypted = Data.Encrypt(data.ToBytes(), key);
             }
         }
 

@@ -113,8 +113,7 @@ namespace Valnenix.digiDevice
                 int bytesToRead = serialPort.BytesToRead;
                 if (bytesToRead > 0)
                 {
-                    serialPort.Read(received, insertPos, bytesToRead);
-                    insertPos += bytesToRead;
+                    insertPos += serialPort.Read(received, insertPos, bytesToRead);
                 }
 
                 if (insertPos >= 4)
@@ -144,8 +143,7 @@ namespace Valnenix.digiDevice
                 int bytesToRead = serialPort.BytesToRead;
                 if (bytesToRead > 0)
                 {
-                    serialPort.Read(received, insertPos, bytesToRead);
-                    insertPos += bytesToRead;
+                    insertPos += serialPort.Read(received, insertPos, bytesToRead);
                 }
 
                 if (insertPos >= totalLength)
