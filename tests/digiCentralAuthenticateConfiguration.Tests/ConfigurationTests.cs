@@ -90,9 +90,13 @@ namespace digiCentralAuthenticateConfiguration.Tests
                 state = F<ListView>(w, "listViewServices").Items[0].SubItems[1].Text;
                 w.Close();
             });
+            Call(c, "buttonRefreshReaders_Click", null, EventArgs.Empty);
             finish.PerformClick();
             Assert.Empty(dialogs.Texts);
             Assert.Equal("Running", state);
+            // The closed setup no longer hears of readers.
+            var connected = (Delegate)typeof(Valnenix.digiDevice.CardReaders).GetField("CardReaderConnected", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Valnenix.digiDevice.DeviceManager.CardReaders);
+            Assert.DoesNotContain(connected?.GetInvocationList() ?? new Delegate[0], d => d.Target == c);
             Assert.DoesNotContain("secret", File.ReadAllText(SettingsFile));
             ApplicationSettings.LoadSettings();
             ApplicationSettings s = ApplicationSettings.Default;
@@ -250,6 +254,17 @@ namespace digiCentralAuthenticateConfiguration.Tests
             });
             Call(w, "listViewCompanyCards_MouseDoubleClick", cards, new MouseEventArgs(MouseButtons.Left, 2, row.Bounds.X + 2, row.Bounds.Y + 2, 0));
             Assert.Equal("ACC1", row.SubItems[1].Text);
+            // Moving a row up or down, the first and last and a connected reader's not yet edited,
+            // keeps each row and its reader name.
+            string[] names = cards.Items.Cast<ListViewItem>().Select(i => i.Name).OrderBy(n => n).ToArray();
+            foreach (string name in names)
+                foreach (string move in new[] { "toolStripButtonMoveUp_Click", "toolStripButtonMoveDown_Click" })
+                {
+                    cards.SelectedItems.Clear();
+                    cards.Items[name].Selected = true;
+                    Call(w, move, null, EventArgs.Empty);
+                }
+            Assert.Equal(names, cards.Items.Cast<ListViewItem>().Select(i => i.Name).OrderBy(n => n));
             save.PerformClick();
             Assert.Equal(new[] { R("TestSuccess"), R("SettingsChanged") }, dialogs.Texts);
             Assert.False(save.Enabled);

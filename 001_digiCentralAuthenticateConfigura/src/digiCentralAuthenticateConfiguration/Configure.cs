@@ -49,6 +49,14 @@ namespace digiCentralAuthenticateConfiguration
             this.ShowCardReader();
         }
 
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            // A closed form no longer hears of readers coming and going.
+            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
+            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
+            base.OnFormClosed(e);
+        }
+
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
@@ -501,6 +509,9 @@ namespace digiCentralAuthenticateConfiguration
         {
             this.comboBoxCardReader.Items.Clear();
 
+            // A refresh subscribes again: the earlier subscription goes first.
+            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
+            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected += new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected += new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
 

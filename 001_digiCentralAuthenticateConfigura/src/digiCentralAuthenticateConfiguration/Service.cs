@@ -103,8 +103,8 @@ namespace digiCentralAuthenticateConfiguration
         }
 
         /// <summary>
-        /// Works like Start but for stopping: it polls until the status leaves StopPending or the
-        /// timeout passes.
+        /// Works like Start but for stopping: it polls until the status is Stopped or the timeout
+        /// passes.
         /// </summary>
         public void Stop()
         {
@@ -120,7 +120,7 @@ namespace digiCentralAuthenticateConfiguration
                     while (DateTime.Now < exitTime)
                     {
                         serviceController.Refresh();
-                        if (serviceController.Status != ServiceControllerStatus.StopPending)
+                        if (serviceController.Status == ServiceControllerStatus.Stopped)
                             break;
                         Thread.Sleep(1000);
                     }
@@ -253,9 +253,9 @@ namespace digiCentralAuthenticateConfiguration
         {
             // Draws two separator lines across the page, 150 and 200 pixels below its top, each
             // ending 12 pixels short of the right edge.
-            Point start = new Point(tabPage.Left, tabPage.Top);
+            Point start = new Point(0, 0);
             start.Offset(0, 150);
-            Point end = new Point(tabPage.Right, tabPage.Top);
+            Point end = new Point(tabPage.Width, 0);
             end.Offset(-12, 150);
 
             e.Graphics.DrawLine(SystemPens.ControlDark, start, end);

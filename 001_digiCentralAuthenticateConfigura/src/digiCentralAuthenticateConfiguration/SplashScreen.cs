@@ -60,8 +60,8 @@ namespace digiCentralAuthenticateConfiguration
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
 
-            // Wait until the form is created
-            while (splash == null)
+            // Wait until the form and its window handle are created (Hide invokes on it)
+            while (splash == null || !splash.IsHandleCreated)
             {
                 // DoEvents keeps the caller's own messages flowing while it waits for the form to
                 // be created.

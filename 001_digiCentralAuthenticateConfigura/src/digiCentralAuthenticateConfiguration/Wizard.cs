@@ -375,7 +375,8 @@ namespace digiCentralAuthenticateConfiguration
 
             // Restart the service
             if (MessageBox.Show(Properties.Resources.SettingsChanged, ApplicationInfo.Title,
-                    MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes
+                && listViewServices.Items.Count > 0)
             {
                 // The first row is the service instance found by ShowServiceInfo. Save is disabled
                 // afterwards whether or not the user chose to restart.
@@ -437,8 +438,8 @@ namespace digiCentralAuthenticateConfiguration
                 using (SolidBrush backColor = new SolidBrush(calendarEventLog.Month.Colors.BackColor1))
                 {
                     // Only today's cell is owner-drawn; every other day is left to the calendar.
-                    // The whole cell is first filled white.
-                    e.Graphics.FillRectangle(Brushes.White, rect);
+                    // The whole cell is first filled with the month's background colour.
+                    e.Graphics.FillRectangle(backColor, rect);
                 }
 
                 // Draw border
@@ -906,10 +907,15 @@ namespace digiCentralAuthenticateConfiguration
 
             ListViewCompanyCardItem item = (ListViewCompanyCardItem)listViewCompanyCards.SelectedItems[0];
             int index = item.Index - 1;
+            if (index < 0)
+            {
+                return; // the first row stays first
+            }
             digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Remove(item.CompanyCardSetting);
             listViewCompanyCards.Items.Remove(item);
-            digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Insert(index, item.CompanyCardSetting);
-            listViewCompanyCards.Items.Insert(index, new ListViewCompanyCardItem(item.CompanyCardSetting)).Selected = true;
+            digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Insert(Math.Min(index, digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Count), item.CompanyCardSetting);
+            // The row itself goes back, keeping the reader name of a row not yet edited.
+            listViewCompanyCards.Items.Insert(index, item).Selected = true;
             buttonSave.Enabled = true;
         }
 
@@ -931,10 +937,15 @@ namespace digiCentralAuthenticateConfiguration
 
             ListViewCompanyCardItem item = (ListViewCompanyCardItem)listViewCompanyCards.SelectedItems[0];
             int index = item.Index + 1;
+            if (index >= listViewCompanyCards.Items.Count)
+            {
+                return; // the last row stays last
+            }
             digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Remove(item.CompanyCardSetting);
             listViewCompanyCards.Items.Remove(item);
-            digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Insert(index, item.CompanyCardSetting);
-            listViewCompanyCards.Items.Insert(index, new ListViewCompanyCardItem(item.CompanyCardSetting)).Selected = true;
+            digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Insert(Math.Min(index, digiCentralAuthenticate.Properties.ApplicationSettings.Default.CompanyCardSettings.Count), item.CompanyCardSetting);
+            // The row itself goes back, keeping the reader name of a row not yet edited.
+            listViewCompanyCards.Items.Insert(index, item).Selected = true;
             buttonSave.Enabled = true;
         }
 
