@@ -265,10 +265,11 @@ namespace digiCentralAuthenticateConfiguration
 
             using (new Hourglass())
             {
+                // Made before try, so that finally closes its connection also after an error.
+                digiCentral.Client digiCentralClient = new digiCentral.Client();
                 try
                 {
                     //Connect to digiCentral server
-                    digiCentral.Client digiCentralClient = new digiCentral.Client();
                     digiCentralClient.SetProxyServer(this.GetSelectedProxyOption()
                                                , this.textBoxProxyServer.Text
                                                , (int)this.numericProxyPortNumber.Value
@@ -299,6 +300,7 @@ namespace digiCentralAuthenticateConfiguration
                 }
                 finally
                 {
+                    digiCentralClient.Disconnect();
                     this.Enabled = true;
                 }
             }
@@ -315,10 +317,11 @@ namespace digiCentralAuthenticateConfiguration
 
             using (new Hourglass())
             {
+                // Made before try, so that finally closes its connection also after an error.
+                digiCentral.Client digiCentralClient = new digiCentral.Client();
                 try
                 {
                     //Connect to digiCentral server
-                    digiCentral.Client digiCentralClient = new digiCentral.Client();
                     digiCentralClient.SetProxyServer(this.GetSelectedProxyOption()
                                                , this.textBoxProxyServer.Text
                                                , (int)this.numericProxyPortNumber.Value
@@ -341,6 +344,7 @@ namespace digiCentralAuthenticateConfiguration
                 }
                 finally
                 {
+                    digiCentralClient.Disconnect();
                     this.Enabled = true;
                 }
             }

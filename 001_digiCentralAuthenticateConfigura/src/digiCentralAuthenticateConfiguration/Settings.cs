@@ -92,11 +92,12 @@ namespace digiCentralAuthenticateConfiguration
         private void buttonTestIdentification_Click(object sender, EventArgs e)
         {
             Enabled = false;
+            // Made before try, so that finally closes its connection also after an error.
+            digiCentral.Client client = new digiCentral.Client();
             using (new Hourglass())
                 try
                 {
                     // contact host
-                    digiCentral.Client client = new digiCentral.Client();
                     client.SetProxyServer(digiCentralAuthenticate.Properties.ApplicationSettings.Default.UseProxy,
                        digiCentralAuthenticate.Properties.ApplicationSettings.Default.ProxyServer,
                        digiCentralAuthenticate.Properties.ApplicationSettings.Default.ProxyPortNumber,
@@ -124,6 +125,7 @@ namespace digiCentralAuthenticateConfiguration
                 }
                 finally
                 {
+                    client.Disconnect();
                     Enabled = true;
                 }
         }

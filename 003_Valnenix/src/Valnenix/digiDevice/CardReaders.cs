@@ -12,6 +12,7 @@ namespace Valnenix.digiDevice
         #region Events
 
         private static bool inDetectConnections = false;
+        private static readonly object detecting = new object();
         
         #endregion
 
@@ -165,13 +166,16 @@ namespace Valnenix.digiDevice
         {
             Thread.CurrentThread.CurrentUICulture = DeviceManager.Settings.Language;
 
-            if (inDetectConnections)
-                return;
+            // The timer and the connection events may both get here: one detection at a time.
+            lock (detecting)
+            {
+                if (inDetectConnections)
+                    return;
+                inDetectConnections = true;
+            }
 
             try
             {
-                inDetectConnections = true;
-
                 HybridDictionary updated = new HybridDictionary();
                 global::System.Collections.ArrayList connectionEvents = new global::System.Collections.ArrayList();
 

@@ -132,6 +132,7 @@ namespace Valnenix.digiDevice
         #region Private
 
         private static bool inDetectConnections;
+        private static readonly object detecting = new object();
         private HybridDictionary connections = new HybridDictionary();
         private HybridDictionary devices = new HybridDictionary();
         private HybridDictionary batteryLowInfos = new HybridDictionary();
@@ -261,12 +262,15 @@ namespace Valnenix.digiDevice
 
         private void DetectConnections()
         {
-            if (inDetectConnections) return;
+            // The startup timer and the connection events may both get here: one detection at a time.
+            lock (detecting)
+            {
+                if (inDetectConnections) return;
+                inDetectConnections = true;
+            }
 
             try
             {
-                inDetectConnections = true;
-
                 // Force add user-specified serial port.
                 string port = DeviceManager.Settings.UseSerialPort;
                 if (!string.IsNullOrEmpty(port))
