@@ -42,7 +42,7 @@ namespace Valnenix.Files {
             }
 
             if (current == -1) {
-                if (ByteArray.ToUInt16(activityDailyRecords, activityPointerOldestRecord + 2) == 0) {
+                if (ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), activityPointerOldestRecord + 2) == 0) {
                     return false;
                 }
                 current = activityPointerOldestRecord;
