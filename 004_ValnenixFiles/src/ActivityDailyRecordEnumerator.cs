@@ -11,6 +11,7 @@ namespace Valnenix.Files {
         private int activityPointerOldestRecord;
         private int activityPointerNewestRecord;
         private byte[] activityDailyRecords;
+        private byte[] cyclicRecords; // the buffer twice over: a record may run on from its end to its start
 
         private int current = -1;
 
@@ -18,6 +19,7 @@ namespace Valnenix.Files {
             this.activityPointerOldestRecord = activityPointerOldestRecord;
             this.activityPointerNewestRecord = activityPointerNewestRecord;
             this.activityDailyRecords = activityDailyRecords;
+            this.cyclicRecords = ByteArray.Concat(activityDailyRecords, activityDailyRecords);
         }
 
         object IEnumerator.Current {
@@ -42,13 +44,12 @@ namespace Valnenix.Files {
             }
 
             if (current == -1) {
-                if (ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), activityPointerOldestRecord + 2) == 0) {
+                if (ByteArray.ToUInt16(cyclicRecords, activityPointerOldestRecord + 2) == 0) {
                     return false;
                 }
                 current = activityPointerOldestRecord;
             } else {
-                // The buffer is cyclic: a record may run on from its end to its start.
-                int recordLength = ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), current + 2);
+                int recordLength = ByteArray.ToUInt16(cyclicRecords, current + 2);
                 current = (current + recordLength) % activityDailyRecords.Length;
             }
 
@@ -60,11 +61,11 @@ namespace Valnenix.Files {
         }
 
         private ActivityDailyRecord GetActivityDailyRecord(int pointer) {
-            int recordLength = ByteArray.ToUInt16(ByteArray.Concat(activityDailyRecords, activityDailyRecords), pointer + 2);
+            int recordLength = ByteArray.ToUInt16(cyclicRecords, pointer + 2);
             if (recordLength == 0) {
                 return null;
             }
-            return new ActivityDailyRecord(ByteArray.Subbyte(ByteArray.Concat(activityDailyRecords, activityDailyRecords), pointer, recordLength));
+            return new ActivityDailyRecord(ByteArray.Subbyte(cyclicRecords, pointer, recordLength));
         }
     }
 }
