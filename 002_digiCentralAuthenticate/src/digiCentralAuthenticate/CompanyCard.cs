@@ -55,7 +55,7 @@ namespace digiCentralAuthenticate
                 AttemptConnect();
             }, null, 5 * 1000, Timeout.Infinite);
 
-            this.disconnectTimer = new Timer(this.Disconnections_TimerCallback);
+            this.disconnectTimer = new Timer(this.disconnectTimer_Callback);
         }
 
         void client_DataReceived(object sender, DataEventArgs e)
@@ -177,7 +177,7 @@ namespace digiCentralAuthenticate
                 }
                 else
                 {
-                    Pause = (int)((double)Pause * 1.5);
+                    Pause = (int)(Pause * 1.5);
                     Log.WriteLine(ex.Message);
                     NextAttempt = DateTime.Now.AddSeconds(pause);
                     cardReader = null;
@@ -185,7 +185,7 @@ namespace digiCentralAuthenticate
             }
             return false;
         }
-        private void Disconnections_TimerCallback(object state)
+        private void disconnectTimer_Callback(object state)
         {
             // Set the thread's language - make it the same as the application
             Thread.CurrentThread.CurrentUICulture = Properties.Settings.Default.Language;
@@ -198,7 +198,7 @@ namespace digiCentralAuthenticate
             if (DateTime.Now > this.LastActivity.AddSeconds(Properties.ApplicationSettings.Default.InactivityTimeout))
             {
                 // An inactivity timeout has been reached
-                this.disconnectTimer.Change(-1, -1);
+                this.disconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 this.client.Disconnect();
 
                 Log.WriteLine(Properties.Resources.InactivityTimeoutReached);
@@ -271,7 +271,7 @@ namespace digiCentralAuthenticate
                     if (insertPos >= 4)
                     {
                         // Found the message length
-                        Int16 contentLength = ByteArray.ToInt16(buffer, 2);
+                        Int16 contentLength = ByteArray.ToInt16(buffer, PacketBytePosition.Length);
                         if (contentLength < 0 || 4 + contentLength + 1 > buffer.Length)
                         {
                             // The message length cannot be held in the buffer.
@@ -305,7 +305,7 @@ namespace digiCentralAuthenticate
         {
             // don't work out the total byte count until you've received enough bytes so you
             // know what the content length is.
-            int receiveTotalByteCount = 4 + ByteArray.ToInt16(buffer, 2) + 1;
+            int receiveTotalByteCount = 4 + ByteArray.ToInt16(buffer, PacketBytePosition.Length) + 1;
 
             try
             {
@@ -346,32 +346,31 @@ namespace digiCentralAuthenticate
         {
             if (!Packet.CheckChecksum(buffer))
             {
-                Send(new Instruction(0xAC, new byte[] { Packet.GetChecksum(ByteArray.Subbyte(buffer, 0, buffer.Length - 1)) }).ToBytes());
+                Send(new Instruction(Instructions.Acknowledge.ChecksumFailure, new byte[] { Packet.GetChecksum(ByteArray.Subbyte(buffer, 0, buffer.Length - 1)) }).ToBytes());
                 return true;
             }
 
             try
             {
                 // Only ever receive these instructions
-                switch (buffer[1])
+                switch (buffer[PacketBytePosition.Instruction])
                 {
-                    case 0xAA: // Smart Card Initiated
+                    case Instructions.Acknowledge.Ask: // Smart Card Initiated
                         if (IsCardAvailable())
                         {
-                            Send(new Instruction(0xA0).ToBytes());
+                            Send(new Instruction(Instructions.Acknowledge.OK).ToBytes());
                         }
                         break;
-                    case 0x40: // ATR
-                    case 0x4C: // Data Query
-                    case 0x4F: // Read Only Data Query
-                        byte[] dataOut = QuerySmartCard();
-                        Send(dataOut);
+                    case Instructions.Card.Open: // ATR
+                    case Instructions.Card.Command: // Data Query
+                    case Instructions.Card.Close: // Read Only Data Query
+                        Send(QuerySmartCard());
                         break;
-                    case 0xAF: // NAK
+                    case Instructions.Acknowledge.Failure: // NAK
                         AttemptConnect();
                         return false;
                     default:
-                        Send(new Instruction(0xAF).ToBytes());
+                        Send(new Instruction(Instructions.Acknowledge.Failure).ToBytes());
                         break;
                 }
             }
@@ -386,10 +385,10 @@ namespace digiCentralAuthenticate
                     Log.WriteException(ex);
                 }
 
-                ByteArray fData = new ByteArray(2);
-                fData[0] = buffer[1];
-                fData.Append(ByteArray.FromIA5String(ex.Message.Substring(0, Math.Min(250, ex.Message.Length))));
-                Send(new Instruction(0xAE, fData.ToBytes()).ToBytes());
+                ByteArray errorData = new ByteArray(2);
+                errorData[0] = buffer[PacketBytePosition.Instruction];
+                errorData.Append(ByteArray.FromIA5String(ex.Message.Substring(0, Math.Min(250, ex.Message.Length))));
+                Send(new Instruction(Instructions.Acknowledge.Error, errorData.ToBytes()).ToBytes());
                 cardReader = null;
             }
             return true;
@@ -426,17 +425,16 @@ namespace digiCentralAuthenticate
 
         private byte[] QuerySmartCard()
         {
-            switch (buffer[1])
+            switch (buffer[PacketBytePosition.Instruction])
             {
-                case 0x40: // ATR
+                case Instructions.Card.Open: // ATR
                     cardReader.LEDColor(LEDColor.Amber);
-                    byte[] atr = cardReader.GetATR();
-                    return new Instruction(0xA0, atr).ToBytes();
-                case 0x4C: // Data Query
+                    return new Instruction(Instructions.Acknowledge.OK, cardReader.GetATR()).ToBytes();
+                case Instructions.Card.Command: // Data Query
                     cardReader.LEDColor(LEDColor.Amber_Green);
                     try
                     {
-                        byte[] apdu = ByteArray.Subbyte(buffer, 4, ByteArray.ToInt16(buffer, 2));
+                        byte[] apdu = ByteArray.Subbyte(buffer, PacketBytePosition.Data, ByteArray.ToInt16(buffer, PacketBytePosition.Length));
                         if (apdu[0] == 0x00 && apdu[1] == 0x88)
                         {
                             if ((apdu[4] + 5) != apdu.Length)
@@ -480,18 +478,18 @@ namespace digiCentralAuthenticate
                                 Log.WriteReaderDataReceived(readerResponse);
                             }
                         }
-                        return new Instruction(0xA0, readerResponse).ToBytes();
+                        return new Instruction(Instructions.Acknowledge.OK, readerResponse).ToBytes();
                     }
                     finally
                     {
                         cardReader.LEDColor(LEDColor.Amber);
                     }
-                case 0x4F: // Read Only Data Query
+                case Instructions.Card.Close: // Read Only Data Query
                     cardType = null;
                     cardReader.LEDColor(LEDColor.Red);
-                    return new Instruction(0xA0).ToBytes();
+                    return new Instruction(Instructions.Acknowledge.OK).ToBytes();
             }
-            return new Instruction(0xAF).ToBytes();
+            return new Instruction(Instructions.Acknowledge.Failure).ToBytes();
         }
 
         #endregion Receive
