@@ -228,7 +228,7 @@ namespace digiCentral
 
 		public void AskAcknowledge()
 		{
-			Send(0xAA, new byte[0]);
+			Send(Instructions.Acknowledge.Ask, new byte[0]);
 		}
 
 		public void SetCardHost(byte[] data)
@@ -304,7 +304,7 @@ namespace digiCentral
 			byte[] buffer = new byte[data.Length + 4 + 1];
 
 			// create buffer
-			buffer[0] = 0x55;
+			buffer[0] = Packet.Header;
 			buffer[1] = instruction;
 			arrLength.CopyTo(buffer, 2);
 			data.CopyTo(buffer, 4);
@@ -400,9 +400,9 @@ namespace digiCentral
 			{
 				if (client.GetStream().DataAvailable)
 				{
-					if ((byte)client.GetStream().ReadByte() == 0x55)
+					if ((byte)client.GetStream().ReadByte() == Packet.Header)
 					{
-						received[insertPos] = 0x55;
+						received[insertPos] = Packet.Header;
 						insertPos += 1;
 						return true;
 					}
@@ -447,7 +447,7 @@ namespace digiCentral
 			}
 
 			// Received acknowledgment response
-			if (received[1] / 16 == 0x0A)
+			if (received[1] / 16 == Instructions.Groups.Acknowledge)
 			{
 				ReceiveAcknowledge();
 			}
@@ -505,13 +505,13 @@ namespace digiCentral
 		{
 			switch (received[1])
 			{
-				case 0xAE:
+				case Instructions.Acknowledge.Error:
 					ReceiveError();
 					break;
-				case 0xAF:
+				case Instructions.Acknowledge.Failure:
 					throw new DigiCentralException(Resources.CommandNotRecognised);  // recognition unaccepted
 				// Successful acknowledgement, data block has been transferred
-				case 0xA0:
+				case Instructions.Acknowledge.OK:
 				default:
 					int contentLen = ByteArray.ToInt16(received, 2) & 0xFFFF;
 					if (contentLen > 0)

@@ -10,7 +10,7 @@ namespace digiCentral
 
 		public Instruction(byte command)
 		{
-			instruction = new byte[] { 0x55, command, 0x00, 0x00, 0x00 };
+			instruction = new byte[] { Packet.Header, command, 0x00, 0x00, 0x00 };
 			instruction[instruction.Length - 1] = Packet.GetChecksum(instruction);
 		}
 
@@ -19,7 +19,7 @@ namespace digiCentral
 			byte[] arrLength = ByteArray.FromUInt16((ushort)data.Length);
 
 			instruction = new byte[data.Length + 4 + 1];
-			instruction[0] = 0x55;
+			instruction[0] = Packet.Header;
 			instruction[1] = command;
 			arrLength.CopyTo(instruction, 2);
 			data.CopyTo(instruction, 4);

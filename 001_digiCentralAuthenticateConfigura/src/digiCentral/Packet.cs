@@ -13,7 +13,7 @@ namespace digiCentral
 			int checksum = 0;
 			foreach (byte value in buffer)
 			{
-				checksum = (checksum + (int)value) % 256;
+				checksum = (checksum + value) % 256;
 			}
 			return (byte)checksum;
 		}
