@@ -466,7 +466,7 @@ namespace digiCentralAuthenticateConfiguration
                 sfCenter.LineAlignment = StringAlignment.Center;
 
                 // Get date info
-                Pabo.Calendar.DateItem[] dis = calendarEventLog.GetDateInfo(DateTime.Now.Date);
+                Pabo.Calendar.DateItem[] dateItems = calendarEventLog.GetDateInfo(DateTime.Now.Date);
 
                 // Set font & color - also use date info if info exists for the day
                 Font dateFont;
@@ -477,7 +477,7 @@ namespace digiCentralAuthenticateConfiguration
                 Brush dateBrush;
 
                 // No date info
-                if (dis.Length == 0)
+                if (dateItems.Length == 0)
                 {
                     dateFont = new Font(calendarEventLog.Month.DateFont, FontStyle.Regular);
                     dateBrush = new SolidBrush(Color.FromArgb(calendarEventLog.Month.Transparency.Text,
@@ -486,8 +486,8 @@ namespace digiCentralAuthenticateConfiguration
                 // Date info
                 else
                 {
-                    dateFont = new Font(calendarEventLog.Month.DateFont, dis[0].BoldedDate ? FontStyle.Bold : FontStyle.Regular);
-                    dateBrush = new SolidBrush(Color.FromArgb(calendarEventLog.Month.Transparency.Text, dis[0].DateColor));
+                    dateFont = new Font(calendarEventLog.Month.DateFont, dateItems[0].BoldedDate ? FontStyle.Bold : FontStyle.Regular);
+                    dateBrush = new SolidBrush(Color.FromArgb(calendarEventLog.Month.Transparency.Text, dateItems[0].DateColor));
                 }
 
                 // Draw text
@@ -1030,10 +1030,10 @@ namespace digiCentralAuthenticateConfiguration
                 // last column, to the remaining width. Keeping the larger stops either from being
                 // cut off: a header of 80 and a widest item of 120 give 120.
                 columnheader.Width = -1;
-                int wColumnTextWidth = columnheader.Width;
+                int itemWidth = columnheader.Width;
                 columnheader.Width = -2;
-                int wItemTextWidth = columnheader.Width;
-                columnheader.Width = Math.Max(wColumnTextWidth, wItemTextWidth);
+                int headerWidth = columnheader.Width;
+                columnheader.Width = Math.Max(itemWidth, headerWidth);
             }
         }
 
@@ -1452,18 +1452,18 @@ namespace digiCentralAuthenticateConfiguration
                 string a = ((ListViewItem)x).Text;
                 string b = ((ListViewItem)y).Text;
                 // A new service object is created on each comparison only to read its name.
-                bool bCompanyAssemblies = a.StartsWith(new digiCentralAuthenticate.Service().ServiceName) ||
+                bool aIsCompanyAssembly = a.StartsWith(new digiCentralAuthenticate.Service().ServiceName) ||
                     a.StartsWith(ApplicationInfo.CompanyName);
-                bool bCompareCompanyAssemblies = b.StartsWith(new digiCentralAuthenticate.Service().ServiceName) ||
+                bool bIsCompanyAssembly = b.StartsWith(new digiCentralAuthenticate.Service().ServiceName) ||
                     b.StartsWith(ApplicationInfo.CompanyName);
                 // Items in the same group compare with culture-aware string.Compare. Otherwise the
                 // company or service assembly always comes first: against a System assembly it
                 // returns -1 whatever the letters.
-                if (bCompanyAssemblies == bCompareCompanyAssemblies)
+                if (aIsCompanyAssembly == bIsCompanyAssembly)
                 {
                     return string.Compare(a, b);
                 }
-                else if (bCompanyAssemblies)
+                else if (aIsCompanyAssembly)
                 {
                     return -1;
                 }
