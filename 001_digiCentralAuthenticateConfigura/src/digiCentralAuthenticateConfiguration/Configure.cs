@@ -594,7 +594,7 @@ namespace digiCentralAuthenticateConfiguration
             {
                 serviceController.Stop();
 
-                DateTime endTime = DateTime.Now.AddSeconds(30);
+                DateTime stopEndTime = DateTime.Now.AddSeconds(30);
                 do
                 {
                     serviceController.Refresh();
@@ -605,12 +605,12 @@ namespace digiCentralAuthenticateConfiguration
                     }
                     System.Threading.Thread.Sleep(1000);
                 }
-                while (DateTime.Now < endTime);
+                while (DateTime.Now < stopEndTime);
             }
 
             serviceController.Start();
 
-            DateTime endTime2 = DateTime.Now.AddSeconds(30);
+            DateTime startEndTime = DateTime.Now.AddSeconds(30);
             do
             {
                 serviceController.Refresh();
@@ -621,7 +621,7 @@ namespace digiCentralAuthenticateConfiguration
                 }
                 System.Threading.Thread.Sleep(1000);
             }
-            while (DateTime.Now < endTime2);
+            while (DateTime.Now < startEndTime);
         }
     }
 }
