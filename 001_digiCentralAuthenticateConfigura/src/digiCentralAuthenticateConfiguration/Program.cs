@@ -7,7 +7,6 @@ using ObveRix.Utilities;
 using Valnenix.digiDevice;
 using Valnenix.MessageBox;
 using digiCentralAuthenticateConfiguration.Properties;
-using MyApplicationService = Microsoft.VisualBasic.ApplicationServices.WindowsFormsApplicationBase;
 
 namespace digiCentralAuthenticateConfiguration
 {
@@ -23,7 +22,7 @@ namespace digiCentralAuthenticateConfiguration
 		}
 	}
 
-	class MyApplication : MyApplicationService
+	class MyApplication : WindowsFormsApplicationBase
 	{
 
 		public MyApplication()
