@@ -234,7 +234,7 @@ namespace digiCentralAuthenticate
             {
                 if (EndReceive(ar) > 0)
                 {
-                    if (buffer[0] == 0x55)
+                    if (buffer[PacketBytePosition.Header] == Packet.Header)
                     {
                         // Found the message marker
                         insertPos += 1;
