@@ -166,7 +166,7 @@ namespace Valnenix.digiDevice
                         Hid.SerialNumberString(connection.ConnectionPath),
                         () =>
                         {
-                            return connection.ExecuteCommand(Protocol.ConfigRead(1));
+                            return connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceIdentity));
                         });
                 }
                 return identity;
@@ -207,7 +207,7 @@ namespace Valnenix.digiDevice
                     switch (deviceType)
                     {
                         case DeviceTypes.digifob:
-                            byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(6));
+                            byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.LanguagesVersion));
                             languagesVersion = new FirmwareVersion(data);
                             break;
                         default:
@@ -236,7 +236,7 @@ namespace Valnenix.digiDevice
                 if (deviceConfiguration == null)
                 {
                     DeviceTypes deviceType = Identity.DeviceType;
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(2));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceConfiguration));
                     switch (deviceType)
                     {
                         case DeviceTypes.digifob:
@@ -251,7 +251,7 @@ namespace Valnenix.digiDevice
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(2, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceConfiguration, value.ToBytes()));
                 deviceConfiguration = value;
             }
         }
@@ -267,11 +267,11 @@ namespace Valnenix.digiDevice
             {
                 if (languages == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(5));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceLanguages));
                     
                     languages = new CardReaderLanguages(data, delegate(byte[] d)
                     {
-                        connection.ExecuteCommand(Protocol.ConfigWrite(5, d));
+                        connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceLanguages, d));
                     });
                 }
               
@@ -341,7 +341,7 @@ namespace Valnenix.digiDevice
 
                     fs.Position = 65536;
                     UploadFile(fs);
-                    connection.ExecuteCommand(Protocol.ConfigWrite(6, new byte[] { revision, release, 0x20 }));
+                    connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.LanguagesVersion, new byte[] { revision, release, 0x20 }));
                     languagesVersion = null; // force version refresh on next reference
                 }
             }
@@ -450,14 +450,14 @@ namespace Valnenix.digiDevice
             {
                 if (companyCardIdentification == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(124));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.CompanyCardIdentification));
                     companyCardIdentification = new CompanyCardIdentification(data);
                 }
                 return companyCardIdentification;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(124, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.CompanyCardIdentification, value.ToBytes()));
                 companyCardIdentification = value;
             }
         }
@@ -473,14 +473,14 @@ namespace Valnenix.digiDevice
             {
                 if (serverConfiguration == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(64));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.ServerConfiguration));
                     serverConfiguration = new ServerConfiguration(data);
                 }
                 return serverConfiguration;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(64, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.ServerConfiguration, value.ToBytes()));
                 serverConfiguration = value;
             }
         }
@@ -497,14 +497,14 @@ namespace Valnenix.digiDevice
             {
                 if (wifiConnection == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(80));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.Wifi));
                     wifiConnection = new WiFiConnection(data);
                 }
                 return wifiConnection;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(80, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.Wifi, value.ToBytes()));
                 wifiConnection = value;
             }
         }
