@@ -51,7 +51,7 @@ namespace Valnenix.digiDevice
             // Throw exceptions as required.
             if (!Protocol.Packet.CheckChecksum(received)) throw new ChecksumFailureException();
             int responseType = received[1] / 16;
-            if (responseType == 0x0A) ReceiveAcknowledge();
+            if (responseType == Protocol.Instructions.Groups.Acknowledge) ReceiveAcknowledge();
             else throw new CommandReplyNotRecognisedException();
         }
 
@@ -59,13 +59,13 @@ namespace Valnenix.digiDevice
         {
             switch (received[1])
             {
-                case 0xAB:
+                case Protocol.Instructions.Acknowledge.BatteryLow:
                     OnBatteryLow(new EventArgs()); // Acknowledge, plus 'Battery Low' notification.
-                    goto case 0xA0;
-                case 0xAE: ReceiveError();        // Acknowledge with 'Error' code.
-                    goto case 0xA0;
+                    goto case Protocol.Instructions.Acknowledge.OK;
+                case Protocol.Instructions.Acknowledge.Error: ReceiveError();        // Acknowledge with 'Error' code.
+                    goto case Protocol.Instructions.Acknowledge.OK;
                 default: throw new CommandReplyNotRecognisedException();
-                case 0xA0:
+                case Protocol.Instructions.Acknowledge.OK:
                     int length = ByteArray.ToInt16(received, 2);
                     if (length > 0)
                     {
@@ -75,7 +75,7 @@ namespace Valnenix.digiDevice
                     }
                     else received = new byte[0];
                     return;
-                case 0xAF:        // Acknowledge with 'Not Recognised' code.
+                case Protocol.Instructions.Acknowledge.Failure:        // Acknowledge with 'Not Recognised' code.
                     throw new CommandNotRecognisedException();
             }
         }

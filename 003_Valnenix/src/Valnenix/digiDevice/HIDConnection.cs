@@ -119,7 +119,7 @@ namespace Valnenix.digiDevice
                 int chunkLength = inBuffer[1];
                 Array.Copy(inBuffer, 2, received, insertPos, chunkLength);
                 // Continue reading until 'Acknowledge' response header found.
-                if (received[0] == 0x55)
+                if (received[0] == Protocol.Packet.Header)
                 {
                     insertPos += chunkLength;
                     if (insertPos >= 4)

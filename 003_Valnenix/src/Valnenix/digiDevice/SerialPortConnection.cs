@@ -89,9 +89,9 @@ namespace Valnenix.digiDevice
                     {
                         byte b = (byte)serialPort.ReadByte();
                         
-                        if (b == 0x55)
+                        if (b == Protocol.Packet.Header)
                         {
-                            received[insertPos] = 0x55;
+                            received[insertPos] = Protocol.Packet.Header;
                             insertPos++;
                             return true;
                         }

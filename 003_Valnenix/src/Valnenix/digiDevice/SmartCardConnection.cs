@@ -43,23 +43,23 @@ namespace Valnenix.digiDevice
 
 			switch (command)
 			{
-				case 0xAA:
+				case Protocol.Instructions.Acknowledge.Ask:
 					if (!this.smartCard.IsAvailable())
 					{
 						Thread.Sleep(1000);
 						throw new AcknowledgeTimeoutException();
 					}
 					return new byte[0];
-				case 0x47:
+				case Protocol.Instructions.Card.IsCardInserted:
 					return new byte[] { (byte)(Bit)this.smartCard.IsCardInserted() };
-				case 0x4C:
+				case Protocol.Instructions.Card.Command:
 					if (!this.smartCard.IsConnected())
 					{
 						this.smartCard.Connect();
 					}
 					int commandLength = ByteArray.ToUInt16(data, 2);
 					return this.smartCard.Transmit(ByteArray.Subbyte(data, 4, commandLength));
-				case 0x40:
+				case Protocol.Instructions.Card.Reset:
 					if (!this.smartCard.IsConnected())
 					{
 						this.smartCard.Connect();
