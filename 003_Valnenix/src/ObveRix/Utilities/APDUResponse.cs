@@ -6,7 +6,7 @@ namespace ObveRix.Utilities
 	{
 		public APDUResponse(byte[] data)
 		{
-			if(data.Length > 2)
+			if(data.Length > SW_LENGTH)
 			{
 				Data = new byte[data.Length - SW_LENGTH];
 				Array.Copy(data, Data, Data.Length);

@@ -98,7 +98,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(Resources.NotTachographCard);
             }
@@ -127,7 +127,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, command.Data[0], command.Data[1]));
             }
@@ -139,7 +139,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardReadError, commandData[0], commandData[1]));
             }
@@ -170,7 +170,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, commandData[0], commandData[1]));
             }
@@ -192,7 +192,7 @@ namespace Valnenix.digiDevice
 
                 response = Transmit(command);
 
-                if (response.Status != 0x9000)
+                if (response.Status != SmartCard.SC_OK)
                 {
                     throw new CardReadingException(String.Format(Resources.CardReadError, commandData[0], commandData[1]));
                 }
@@ -206,7 +206,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, commandData[0], commandData[1]));
             }
@@ -216,7 +216,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(Prototypes.PerformHash);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardPerformHashError, commandData[0], commandData[1]));
             }
@@ -224,7 +224,7 @@ namespace Valnenix.digiDevice
             // Retrieve signature
             response = Transmit(Prototypes.GetSignature);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardGetSignatureError, commandData[0], commandData[1]));
             }
@@ -251,7 +251,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, command.Data[0], command.Data[1]));
             }
@@ -263,7 +263,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardUpdateBinaryError, commandData[0], commandData[1]));
             }
