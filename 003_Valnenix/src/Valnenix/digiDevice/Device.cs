@@ -1001,9 +1001,8 @@ namespace Valnenix.digiDevice
 
         public void FactoryReset()
         {
-            Int32 count = 255;
             Byte[] data = new Byte[1] { 0 };
-            this.connection.ExecuteCommand(Protocol.ConfigWrite((Byte)count, data));
+            this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.FactoryReset, data));
         }
 
 
