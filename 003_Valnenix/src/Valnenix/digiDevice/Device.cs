@@ -1199,24 +1199,24 @@ namespace Valnenix.digiDevice
             byte[] data = new byte[0];
             data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileNetworkInfo));
 
-            byte[] current = new byte[0];
+            byte[] simNumber = new byte[0];
             try
             {
-                current = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileSignalStrength));
+                simNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.SIMNumber));
             }
             catch (DigiDeviceException)
             { }
 
-            byte[] service = new byte[0];
+            byte[] imeiNumber = new byte[0];
             try
             {
-                service = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileGSMServiceAvailability));
+                imeiNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.IMEINumber));
             }
             catch (DigiDeviceException)
             { }
 
 
-            return new MobileNetworkInfo(data, current, service);
+            return new MobileNetworkInfo(data, simNumber, imeiNumber);
         }
 
         private ProxyServer proxyServer;

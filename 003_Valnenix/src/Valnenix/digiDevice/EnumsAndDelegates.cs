@@ -240,8 +240,8 @@ namespace Valnenix.digiDevice
         WiFiConnectionLANIP = 0x72,
         WiFiConnectionProxyServer = 0x73,
         WiFiConnectionNetwork = 0x74,
-        MobileSignalStrength = 0x76,
-        MobileGSMServiceAvailability = 0x77,
+        SIMNumber = 0x76,
+        IMEINumber = 0x77,
     }
     internal enum DeviceStatusInfo : byte
     {
