@@ -64,11 +64,11 @@ namespace ObveRix.Utilities
             {
                 // 126 bytes hold 63 UTF-16 characters, the terminator included; the same byte
                 // count is passed to the call as the buffer length.
-                IntPtr buffer = Marshal.AllocHGlobal((int)126);
+                IntPtr buffer = Marshal.AllocHGlobal(126);
 
                 // On failure the result stays empty, so a failed query and a device with no
                 // product string look alike to the caller.
-                if (HidD_GetProductString(handle, buffer, (uint)126)) productString = Marshal.PtrToStringAuto(buffer);
+                if (HidD_GetProductString(handle, buffer, 126)) productString = Marshal.PtrToStringAuto(buffer);
                 Marshal.FreeHGlobal(buffer);
             }
             // Runs for an invalid handle too, so every CreateFile result is released.
@@ -86,11 +86,11 @@ namespace ObveRix.Utilities
 
             if (!handle.IsInvalid)
             {
-                IntPtr buffer = Marshal.AllocHGlobal((int)126);
+                IntPtr buffer = Marshal.AllocHGlobal(126);
 
                 // Follows the ProductString pattern: the result is empty when the path cannot be
                 // opened or the call fails.
-                if (HidD_GetManufacturerString(handle, buffer, (uint)126)) 
+                if (HidD_GetManufacturerString(handle, buffer, 126)) 
                     manufacturerString = Marshal.PtrToStringAuto(buffer);
                 Marshal.FreeHGlobal(buffer);
             }
@@ -108,10 +108,10 @@ namespace ObveRix.Utilities
 
             if (!handle.IsInvalid)
             {
-                IntPtr buffer = Marshal.AllocHGlobal((int)126);
+                IntPtr buffer = Marshal.AllocHGlobal(126);
 
                 // A device without a serial number string also yields an empty result here.
-                if (HidD_GetSerialNumberString(handle, buffer, (uint)126)) 
+                if (HidD_GetSerialNumberString(handle, buffer, 126)) 
                     serialNumberString = Marshal.PtrToStringAuto(buffer);
                 Marshal.FreeHGlobal(buffer);
             }

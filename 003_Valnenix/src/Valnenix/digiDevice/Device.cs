@@ -988,7 +988,7 @@ namespace Valnenix.digiDevice
                     break;
 
                 case FileSystem.SD:
-                    this.connection.ExecuteCommand(Protocol.SDFileArchived((ushort)fileID, (Bit)((status & Status.Archived) == Status.Archived)));
+                    this.connection.ExecuteCommand(Protocol.SDFileArchived(fileID, (Bit)((status & Status.Archived) == Status.Archived)));
                     this.directoryList = null;
                     this.unarchivedFiles = null;
                     break;

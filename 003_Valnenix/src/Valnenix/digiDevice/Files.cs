@@ -109,7 +109,7 @@ namespace Valnenix.digiDevice
 		{
 			this.FileID = fileID;
 			this.Type = (Types)type;
-			this.Status = (bool)archived ? Status.Archived : Status.RemainsOnCard;
+			this.Status = archived ? Status.Archived : Status.RemainsOnCard;
 			this.Length = (int)length;
 			this.DownloadDate = downloadDate;
 
@@ -409,7 +409,7 @@ namespace Valnenix.digiDevice
 		public DownloadLogItem(Byte statustype, uint length, TimeReal logDate, Byte[] name)
 		{
 			this.Type = (Types)(statustype & 0x0F);
-			this.Status = (DownloadLogStatus)(byte)(statustype & 0xF0);
+			this.Status = (DownloadLogStatus)(statustype & 0xF0);
 			this.Size = (int)length;
 			this.Error = ByteArray.ToHexString(ByteArray.FromUInt24(length), " ");
 			this.LogDate = logDate;

@@ -96,13 +96,13 @@ namespace Valnenix.digiDevice
                     return null;
 
                 STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
-                byte key = b.Length > 0 ? (byte)b[0] : (byte)0;
+                byte key = b.Length > 0 ? b[0] : (byte)0;
                 return STU.ByteArray.ToIA5String(Data.Decrypt(PassphraseEncrypted, key));
             }
             set
             {
                 STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
-                byte key = b.Length > 0 ? (byte)b[0] : (byte)0;
+                byte key = b.Length > 0 ? b[0] : (byte)0;
                 b = new STU.ByteArray(256);
                 b.SetRange(0, STU.ByteArray.FromIA5String(value));
                 byte[] raw = b.ToBytes();
@@ -155,12 +155,12 @@ namespace Valnenix.digiDevice
 
         public IEnumerator<WiFiConnection> GetEnumerator()
         {
-            return (IEnumerator<WiFiConnection>)list.GetEnumerator();
+            return list.GetEnumerator();
         }
 
         global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
         {
-            return (global::System.Collections.IEnumerator)list.GetEnumerator();
+            return list.GetEnumerator();
         }
     }
 }// namespace

@@ -57,16 +57,16 @@ namespace Valnenix.digiDevice
         {
             internal Options()
             {
-                TREP01 = (Bit)true;
+                TREP01 = true;
             }
 
             internal Options(byte[] b)
             {
-                TREP01 = (Bit)true;
+                TREP01 = true;
                 this.TREP02 = (TREP02)b[0];
-                TREP03 = (Bit)b[1];
-                TREP04 = (Bit)b[2];
-                TREP05 = (Bit)b[3];
+                TREP03 = b[1];
+                TREP04 = b[2];
+                TREP05 = b[3];
             }
 
             public Bit TREP01 { get; private set; }

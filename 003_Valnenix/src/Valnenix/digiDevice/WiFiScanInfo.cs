@@ -4,8 +4,8 @@ namespace Valnenix.digiDevice
     {
         internal WiFiScanInfo(byte adhoc, byte encrypted, string ssid)
         {
-            this.IsAdhoc    = (adhoc != 0 ? true : false);
-            this.IsEncrypted= (encrypted == 1 ? true : false);
+            this.IsAdhoc    = adhoc != 0;
+            this.IsEncrypted= encrypted == 1;
             this.SSID       = ssid;
         }
 
