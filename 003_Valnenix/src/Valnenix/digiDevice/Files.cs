@@ -61,27 +61,27 @@ namespace Valnenix.digiDevice
 
 					if ((name[14] & 0x80) == 0x80)
 					{
-						var td = new List<String>();
+						var extraTreps = new List<String>();
 						this.TREPs = "1";
 						this.DaysOfActivity = ByteArray.ToUInt16(name, 19);
 						if (this.DaysOfActivity > 0) this.TREPs += "2";
 						for (int i = 3; i <= 5; i++)
 						{
-							bool il = false;
+							bool found = false;
 							for (int x = 1; x <= 4; x++)
 							{
 								if (name[14 + x] == i)
 								{
 									this.TREPs += i.ToString();
-									il = true;
+									found = true;
 									break;
 								}
 							}
-							if (!il) this.TREPs += "_";
+							if (!found) this.TREPs += "_";
 						}
-						for (int x = 1; x <= 4; x++) if (name[14 + x] > 5) td.Add(name[14 + x].ToString());
+						for (int x = 1; x <= 4; x++) if (name[14 + x] > 5) extraTreps.Add(name[14 + x].ToString());
 
-						if (td.Count > 0) this.TREPs = this.TREPs + " +" + string.Join(", ", td.ToArray());
+						if (extraTreps.Count > 0) this.TREPs = this.TREPs + " +" + string.Join(", ", extraTreps.ToArray());
 					}
 					else
 					{
@@ -124,27 +124,27 @@ namespace Valnenix.digiDevice
 					this.name = ByteArray.ToString(name, 0, 14);
 					this.identification = ByteArray.ToIA5String(name, 14, 17);
 
-					var td = new List<String>();
+					var extraTreps = new List<String>();
 					this.TREPs = "1";
 					this.DaysOfActivity = ByteArray.ToUInt16(name, 39);
 					if (this.DaysOfActivity > 0) this.TREPs += "2";
 					for (int i = 3; i <= 5; i++)
 					{
-						bool il = false;
+						bool found = false;
 						for (int x = 1; x <= 4; x++)
 						{
 							if (name[34 + x] == i)
 							{
 								this.TREPs = this.TREPs + i.ToString();
-								il = true;
+								found = true;
 								break;
 							}
 						}
-						if (!il) this.TREPs = this.TREPs + "_";
+						if (!found) this.TREPs = this.TREPs + "_";
 					}
-					for (int x = 1; x <= 4; x++) if (name[34 + x] > 5) td.Add(name[34 + x].ToString());
+					for (int x = 1; x <= 4; x++) if (name[34 + x] > 5) extraTreps.Add(name[34 + x].ToString());
 
-					if (td.Count > 0) this.TREPs = this.TREPs + " +" + string.Join(", ", td.ToArray());
+					if (extraTreps.Count > 0) this.TREPs = this.TREPs + " +" + string.Join(", ", extraTreps.ToArray());
 					return;
 				case Types.TachographGen2_EventlogSecondGeneration:
 					this.name = TrimFromNullChar(ByteArray.ToString(name, 0, name.Length));
@@ -424,27 +424,27 @@ namespace Valnenix.digiDevice
 					this.Identification = enc.GetString(ByteArray.Subbyte(name, 0, 14));
 					if ((name[14] & 0x80) == 0x80)
 					{
-						var td = new List<String>();
+						var extraTreps = new List<String>();
 						this.TREPs = "1";
 						this.DaysOfActivity = ByteArray.ToUInt16(name, 19);
 						if (this.DaysOfActivity > 0) this.TREPs += "2";
 						for (int i = 3; i <= 5; i++)
 						{
-							bool il = false;
+							bool found = false;
 							for (int x = 1; x <= 4; x++)
 							{
 								if (name[14 + x] == i)
 								{
 									TREPs += i.ToString();
-									il = true;
+									found = true;
 									break;
 								}
 							}
-							if (!il) this.TREPs += "_";
+							if (!found) this.TREPs += "_";
 						}
-						for (int x = 1; x <= 4; x++) if (name[14 + x] > 5) td.Add(name[14 + x].ToString());
+						for (int x = 1; x <= 4; x++) if (name[14 + x] > 5) extraTreps.Add(name[14 + x].ToString());
 
-						if (td.Count > 0) TREPs = TREPs + " +" + string.Join(", ", td.ToArray());
+						if (extraTreps.Count > 0) TREPs = TREPs + " +" + string.Join(", ", extraTreps.ToArray());
 					}
 					else
 					{
