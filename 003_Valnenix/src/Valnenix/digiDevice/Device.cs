@@ -595,7 +595,7 @@ namespace Valnenix.digiDevice
 
         public byte[] DownloadFile(DirectoryListItem file)
         {
-            int oldlength = 0;
+            int progressMinimum = 0;
             byte[] data;
             ByteArray ba = new ByteArray(0);
 
@@ -603,7 +603,7 @@ namespace Valnenix.digiDevice
             {
                 case FileSystem.Original:
                     int blockcount = (file.Length - 1) / 256 + 1;
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                     data = this.connection.ExecuteCommand(Protocol.OriginalFileBlocks((byte)file.FileID));
                     int len = data.Length;
@@ -626,7 +626,7 @@ namespace Valnenix.digiDevice
                         {
                             block++;
                         }
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, block + itemIndex * 256));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * 256));
                     }
                     while (ba.Length < file.Length);
 
@@ -640,7 +640,7 @@ namespace Valnenix.digiDevice
                         ba.Append(data, Math.Min(512, file.Length - ba.Length));
                         blockID++;
 
-                        this.OnProgress(new FileProgressEventArgs(oldlength, file.Length, ba.Length));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, file.Length, ba.Length));
                     }
                     while (ba.Length < file.Length);
 
@@ -661,9 +661,9 @@ namespace Valnenix.digiDevice
                     int nlength = data[3];
 
                     int byteLength = (nlength + 1) * 128;
-                    int oldlength = 0;
+                    int progressMinimum = 0;
                     int blockCount = (byteLength - 1) / 256 + 1;
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockCount, 0));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, 0));
 
                     ByteArray ba = new ByteArray(0);
                     int blockIndex = 128;
@@ -672,7 +672,7 @@ namespace Valnenix.digiDevice
                         ba.Append(data, Math.Min(256, byteLength - ba.Length));
 
                         blockIndex++;
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockCount, blockIndex - 128));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, blockIndex - 128));
 
                         if (ba.Length >= byteLength)
                             break;
@@ -804,9 +804,9 @@ namespace Valnenix.digiDevice
                 Array.Copy(data, blocks, len);
                 ret = blocks[0];
 
-                int oldlength = 0;
+                int progressMinimum = 0;
                 int blockcount = (int)Math.Ceiling(1.0M * length / 256);
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
@@ -820,7 +820,7 @@ namespace Valnenix.digiDevice
                     bytesread = br.Read(data, 0, 256);
                     if (bytesread == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
                     Array.Resize<byte>(ref data, bytesread);
@@ -836,7 +836,7 @@ namespace Valnenix.digiDevice
                     {
                         block++;
                     }
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, block + itemIndex * 256));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * 256));
                 }
                 br.Close();
             }
@@ -852,9 +852,9 @@ namespace Valnenix.digiDevice
         {
             using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                int oldlength = 0;
+                int progressMinimum = 0;
                 int blockcount = (int)fs.Length;
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
@@ -865,7 +865,7 @@ namespace Valnenix.digiDevice
                     result = br.Read(data, 0, data.Length);
                     if (result == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
 
@@ -878,7 +878,7 @@ namespace Valnenix.digiDevice
                         this.connection.ExecuteCommand(Protocol.WriteFirmware(data));
                     }
 
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, (int)fs.Position));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, (int)fs.Position));
                 }
 
                 br.Close();
@@ -897,9 +897,9 @@ namespace Valnenix.digiDevice
 
                 ushort fileID = ByteArray.ToUInt16(result, 0);
 
-                int oldlength = 0;
+                int progressMinimum = 0;
                 int blockcount = (int)fs.Length;
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
@@ -910,12 +910,12 @@ namespace Valnenix.digiDevice
                     int read = br.Read(data, 0, data.Length);
                     if (read == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
 
                     this.connection.ExecuteCommand(Protocol.SDFileWrite(fileID, blockid, data));
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, (int)fs.Position));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, (int)fs.Position));
 
                     blockid++;
                 }

@@ -294,8 +294,8 @@ namespace Valnenix.digiDevice
                         AddConnection(ConnectionType.USBSerialPort, bluetoothPort);
 
                 // Search HID USB ports
-                string[] stateDownloadDevicePaths = Hid.GetDevices(0x266B, new ushort[] { 0x0D00, 0x0D01, 0x0D02, 0x0D03, 0x0D04 });
-                foreach (string path in stateDownloadDevicePaths)
+                string[] hidDevicePaths = Hid.GetDevices(0x266B, new ushort[] { 0x0D00, 0x0D01, 0x0D02, 0x0D03, 0x0D04 });
+                foreach (string path in hidDevicePaths)
                     if (!connections.Contains(path))
                         AddConnection(ConnectionType.USBHid, path);
             }
