@@ -602,7 +602,7 @@ namespace Valnenix.digiDevice
             switch (this.FileSystem)
             {
                 case FileSystem.Original:
-                    int blockcount = (file.Length - 1) / 256 + 1;
+                    int blockcount = (file.Length - 1) / Protocol.Memory.OriginalPageSize + 1;
                     this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                     data = this.connection.ExecuteCommand(Protocol.OriginalFileBlocks((byte)file.FileID));
@@ -615,7 +615,7 @@ namespace Valnenix.digiDevice
                     do
                     {
                         data = this.connection.ExecuteCommand(Protocol.OriginalFileRead(blocks[itemIndex], block));
-                        ba.Append(data, Math.Min(256, file.Length - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.OriginalPageSize, file.Length - ba.Length));
 
                         if (block == 255)
                         {
@@ -626,7 +626,7 @@ namespace Valnenix.digiDevice
                         {
                             block++;
                         }
-                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * 256));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * Protocol.Memory.BlockPageCount));
                     }
                     while (ba.Length < file.Length);
 
@@ -637,7 +637,7 @@ namespace Valnenix.digiDevice
                     do
                     {
                         data = this.connection.ExecuteCommand(Protocol.SDFileRead(file.FileID, blockID));
-                        ba.Append(data, Math.Min(512, file.Length - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.SDPageSize, file.Length - ba.Length));
                         blockID++;
 
                         this.OnProgress(new FileProgressEventArgs(progressMinimum, file.Length, ba.Length));
@@ -657,22 +657,22 @@ namespace Valnenix.digiDevice
             {
                 case FileSystem.Original:
                     byte[] data;
-                    data = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, 128));
+                    data = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, Protocol.Memory.AnalysisFilePageOffset));
                     int nlength = data[3];
 
                     int byteLength = (nlength + 1) * 128;
                     int progressMinimum = 0;
-                    int blockCount = (byteLength - 1) / 256 + 1;
+                    int blockCount = (byteLength - 1) / Protocol.Memory.OriginalPageSize + 1;
                     this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, 0));
 
                     ByteArray ba = new ByteArray(0);
-                    int blockIndex = 128;
+                    int blockIndex = Protocol.Memory.AnalysisFilePageOffset;
                     while (true)
                     {
-                        ba.Append(data, Math.Min(256, byteLength - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.OriginalPageSize, byteLength - ba.Length));
 
                         blockIndex++;
-                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, blockIndex - 128));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, blockIndex - Protocol.Memory.AnalysisFilePageOffset));
 
                         if (ba.Length >= byteLength)
                             break;
@@ -718,11 +718,11 @@ namespace Valnenix.digiDevice
                     }
                     else
                     {
-                        if ((Math.Ceiling(1.0M * file.Length / 65536)) > 127)
+                        if ((Math.Ceiling(1.0M * file.Length / Protocol.Memory.BlockSize)) > Protocol.Memory.MaxBlocksPerFile)
                         {
                             throw new FileSizeExceededException();
                         }
-                        if ((Math.Ceiling(1.0M * file.Length / 65536)) > freeblocks)
+                        if ((Math.Ceiling(1.0M * file.Length / Protocol.Memory.BlockSize)) > freeblocks)
                         {
                             throw new MemoryFullException(freeblocks, file.Length);
                         }
@@ -786,11 +786,11 @@ namespace Valnenix.digiDevice
                     }
                 }
 
-                if ((Math.Ceiling(1.0M * length / 65536)) > 127)
+                if ((Math.Ceiling(1.0M * length / Protocol.Memory.BlockSize)) > Protocol.Memory.MaxBlocksPerFile)
                 {
                     throw new FileSizeExceededException();
                 }
-                if ((Math.Ceiling(1.0M * length / 65536)) > freeblocks)
+                if ((Math.Ceiling(1.0M * length / Protocol.Memory.BlockSize)) > freeblocks)
                 {
                     throw new MemoryFullException(freeblocks, length);
                 }
@@ -805,7 +805,7 @@ namespace Valnenix.digiDevice
                 ret = blocks[0];
 
                 int progressMinimum = 0;
-                int blockcount = (int)Math.Ceiling(1.0M * length / 256);
+                int blockcount = (int)Math.Ceiling(1.0M * length / Protocol.Memory.OriginalPageSize);
                 this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
@@ -816,8 +816,8 @@ namespace Valnenix.digiDevice
 
                 while (true)
                 {
-                    data = new byte[256];
-                    bytesread = br.Read(data, 0, 256);
+                    data = new byte[Protocol.Memory.OriginalPageSize];
+                    bytesread = br.Read(data, 0, Protocol.Memory.OriginalPageSize);
                     if (bytesread == 0)
                     {
                         this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
@@ -836,7 +836,7 @@ namespace Valnenix.digiDevice
                     {
                         block++;
                     }
-                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * 256));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * Protocol.Memory.BlockPageCount));
                 }
                 br.Close();
             }
@@ -906,7 +906,7 @@ namespace Valnenix.digiDevice
                 ushort blockid = 0;
                 while (true)
                 {
-                    byte[] data = new byte[512];
+                    byte[] data = new byte[Protocol.Memory.SDPageSize];
                     int read = br.Read(data, 0, data.Length);
                     if (read == 0)
                     {

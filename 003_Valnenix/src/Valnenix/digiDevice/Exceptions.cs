@@ -179,7 +179,7 @@ namespace Valnenix.digiDevice
 		/// <summary>
 		/// Initializes a new instance of the MemoryFullException class.
 		/// </summary>
-		public MemoryFullException(int freeBlocks, long fileSize) : base(String.Format(Resources.MemoryNearlyFull, freeBlocks, fileSize / 65536 + 1)) { }
+		public MemoryFullException(int freeBlocks, long fileSize) : base(String.Format(Resources.MemoryNearlyFull, freeBlocks, fileSize / Protocol.Memory.BlockSize + 1)) { }
 
 		#endregion
 	}

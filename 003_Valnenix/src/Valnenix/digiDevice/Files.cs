@@ -160,7 +160,7 @@ namespace Valnenix.digiDevice
 
 		public string Name { get { return this.name.TrimEnd(); } }
 
-		public int Blocks { get { return ((this.Length - 1) / 65536) + 1; } }
+		public int Blocks { get { return ((this.Length - 1) / Protocol.Memory.BlockSize) + 1; } }
 
 		public string Contents
 		{
