@@ -85,8 +85,7 @@ namespace Valnenix.digiDevice
             if ((received[4] == 0xFC) && (received[5] == 0x10)) throw new MemoryFullException();
             if ((received[4] == 0x9C) && (received[5] == 0x10)) throw new MemoryFullException();
             if ((received[4] == 0x52) && (received[5] == 0xF0)) throw new WifiScanTimeoutException();
-            DigiDeviceException e = new DigiDeviceException(string.Format(digiDevice.Properties.Resources.GeneralError, ByteArray.ToHexString(received, 4, 2)));
-            throw e;
+            throw new DigiDeviceException(string.Format(digiDevice.Properties.Resources.GeneralError, ByteArray.ToHexString(received, 4, 2)));
         }
 
         #endregion Response handling

@@ -115,12 +115,9 @@ namespace Valnenix.digiDevice
       // The payload is the four display coordinates, a zero byte, the text in IA5 form and a
       // closing zero byte. It is therefore always six bytes longer than the encoded text.
       byte[] m = new byte[] { x1, y1, x2, y2, 0 };
-      // The command byte is held in an int and turned back into a byte by Convert.ToByte, which
-      // throws for values outside 0 to 255. Message is 0xDC, so it converts to the same byte.
-      int c = Instructions.Device.Message;
       byte[] x = ByteArray.FromIA5String(text);
       byte[] e = new byte[] { 0 };
-      return new Instruction(Convert.ToByte(c), ByteArray.Concat(m, x, e)).ToBytes();
+      return new Instruction(Instructions.Device.Message, ByteArray.Concat(m, x, e)).ToBytes();
     }
 
     /// <summary>

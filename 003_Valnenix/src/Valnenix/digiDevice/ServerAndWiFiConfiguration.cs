@@ -105,8 +105,7 @@ namespace Valnenix.digiDevice
                 byte key = b.Length > 0 ? b[0] : (byte)0;
                 b = new STU.ByteArray(256);
                 b.SetRange(0, STU.ByteArray.FromIA5String(value));
-                byte[] raw = b.ToBytes();
-                PassphraseEncrypted = passphraseEncrypted = Data.Encrypt(raw, key);
+                PassphraseEncrypted = passphraseEncrypted = Data.Encrypt(b.ToBytes(), key);
             }
         }
 

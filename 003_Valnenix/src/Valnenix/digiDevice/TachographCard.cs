@@ -41,8 +41,7 @@ namespace Valnenix.digiDevice
             {
                 Connection.ExecuteCommand(Protocol.CardRequestTimeout((ushort)DeviceManager.Settings.SmartCardRequestTimeout));
 
-                byte[] data = Connection.ExecuteCommand(Protocol.CardReset());
-                return data;
+                return Connection.ExecuteCommand(Protocol.CardReset());
             }
             catch (DigiDeviceException)
             {
