@@ -1,5 +1,5 @@
 using System;
-using STU = Valnenix.System;
+using Valnenix.System;
 using System.IO.Ports;
 using System.Threading;
 
@@ -137,7 +137,7 @@ namespace Valnenix.digiDevice
             if (!LocateLength())
                 return;
 
-            int totalLength = 4 + STU.ByteArray.ToInt16(received, 2) + 1;
+            int totalLength = 4 + ByteArray.ToInt16(received, 2) + 1;
             while (true)
             {
                 int bytesToRead = serialPort.BytesToRead;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using STU = Valnenix.System;
+using Valnenix.System;
 using ObveRix.Cryptography;
 using System.Xml;
 using System.Xml.Serialization;
@@ -18,10 +18,10 @@ namespace Valnenix.digiDevice
 
         internal ServerConfiguration(byte[] b)
         {
-            PortNumber = STU.ByteArray.ToUInt16(b, 0);
+            PortNumber = ByteArray.ToUInt16(b, 0);
             if (PortNumber == 0)
                 PortNumber = 4616;
-            HostName = STU.ByteArray.ToIA5String(b, 2, 125);
+            HostName = ByteArray.ToIA5String(b, 2, 125);
         }
 
         public string HostName { get; set; }
@@ -30,9 +30,9 @@ namespace Valnenix.digiDevice
 
         public byte[] ToBytes()
         {
-            Valnenix.System.ByteArray b = new STU.ByteArray(127);
-            b.SetRange(0, STU.ByteArray.FromUInt16(PortNumber));
-            b.SetRange(2, STU.ByteArray.FromIA5String(HostName));
+            ByteArray b = new ByteArray(127);
+            b.SetRange(0, ByteArray.FromUInt16(PortNumber));
+            b.SetRange(2, ByteArray.FromIA5String(HostName));
             return b.ToBytes();
         }
 
@@ -62,8 +62,8 @@ namespace Valnenix.digiDevice
             if (b[2] == 0xFF)
                 this.SSID = "";
             else 
-                this.SSID = STU.ByteArray.ToIA5String(b, 2, 64);
-            this.Passphrase = STU.ByteArray.ToIA5String(b, 66, 128);
+                this.SSID = ByteArray.ToIA5String(b, 2, 64);
+            this.Passphrase = ByteArray.ToIA5String(b, 66, 128);
         }
 
         public Encryption Encryption { get; set; }
@@ -95,26 +95,26 @@ namespace Valnenix.digiDevice
                 if (PassphraseEncrypted == null)
                     return null;
 
-                STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
+                ByteArray b = new ByteArray(ByteArray.FromIA5String(SSID));
                 byte key = b.Length > 0 ? b[0] : (byte)0;
-                return STU.ByteArray.ToIA5String(Data.Decrypt(PassphraseEncrypted, key));
+                return ByteArray.ToIA5String(Data.Decrypt(PassphraseEncrypted, key));
             }
             set
             {
-                STU.ByteArray b = new STU.ByteArray(STU.ByteArray.FromIA5String(SSID));
+                ByteArray b = new ByteArray(ByteArray.FromIA5String(SSID));
                 byte key = b.Length > 0 ? b[0] : (byte)0;
-                b = new STU.ByteArray(256);
-                b.SetRange(0, STU.ByteArray.FromIA5String(value));
+                b = new ByteArray(256);
+                b.SetRange(0, ByteArray.FromIA5String(value));
                 PassphraseEncrypted = passphraseEncrypted = Data.Encrypt(b.ToBytes(), key);
             }
         }
 
         public byte[] ToBytes()
         {
-            Valnenix.System.ByteArray b = new STU.ByteArray(194);
+            ByteArray b = new ByteArray(194);
             b[1] = (byte)((byte)Encryption | ((byte)PassphraseFormat * 16));
-            b.SetRange(2, STU.ByteArray.FromIA5String(SSID));
-            b.SetRange(66, STU.ByteArray.FromIA5String(Passphrase));
+            b.SetRange(2, ByteArray.FromIA5String(SSID));
+            b.SetRange(66, ByteArray.FromIA5String(Passphrase));
             return b.ToBytes();
         }
 
