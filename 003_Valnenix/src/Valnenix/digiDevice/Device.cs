@@ -595,15 +595,15 @@ namespace Valnenix.digiDevice
 
         public byte[] DownloadFile(DirectoryListItem file)
         {
-            int oldlength = 0;
+            int progressMinimum = 0;
             byte[] data;
             ByteArray ba = new ByteArray(0);
 
             switch (this.FileSystem)
             {
                 case FileSystem.Original:
-                    int blockcount = (file.Length - 1) / 256 + 1;
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                    int blockcount = (file.Length - 1) / Protocol.Memory.OriginalPageSize + 1;
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                     data = this.connection.ExecuteCommand(Protocol.OriginalFileBlocks((byte)file.FileID));
                     int len = data.Length;
@@ -615,7 +615,7 @@ namespace Valnenix.digiDevice
                     do
                     {
                         data = this.connection.ExecuteCommand(Protocol.OriginalFileRead(blocks[itemIndex], block));
-                        ba.Append(data, Math.Min(256, file.Length - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.OriginalPageSize, file.Length - ba.Length));
 
                         if (block == 255)
                         {
@@ -626,7 +626,7 @@ namespace Valnenix.digiDevice
                         {
                             block++;
                         }
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, block + itemIndex * 256));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * Protocol.Memory.BlockPageCount));
                     }
                     while (ba.Length < file.Length);
 
@@ -637,10 +637,10 @@ namespace Valnenix.digiDevice
                     do
                     {
                         data = this.connection.ExecuteCommand(Protocol.SDFileRead(file.FileID, blockID));
-                        ba.Append(data, Math.Min(512, file.Length - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.SDPageSize, file.Length - ba.Length));
                         blockID++;
 
-                        this.OnProgress(new FileProgressEventArgs(oldlength, file.Length, ba.Length));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, file.Length, ba.Length));
                     }
                     while (ba.Length < file.Length);
 
@@ -657,22 +657,22 @@ namespace Valnenix.digiDevice
             {
                 case FileSystem.Original:
                     byte[] data;
-                    data = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, 128));
+                    data = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, Protocol.Memory.AnalysisFilePageOffset));
                     int nlength = data[3];
 
                     int byteLength = (nlength + 1) * 128;
-                    int oldlength = 0;
-                    int blockCount = (byteLength - 1) / 256 + 1;
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockCount, 0));
+                    int progressMinimum = 0;
+                    int blockCount = (byteLength - 1) / Protocol.Memory.OriginalPageSize + 1;
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, 0));
 
                     ByteArray ba = new ByteArray(0);
-                    int blockIndex = 128;
+                    int blockIndex = Protocol.Memory.AnalysisFilePageOffset;
                     while (true)
                     {
-                        ba.Append(data, Math.Min(256, byteLength - ba.Length));
+                        ba.Append(data, Math.Min(Protocol.Memory.OriginalPageSize, byteLength - ba.Length));
 
                         blockIndex++;
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockCount, blockIndex - 128));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockCount, blockIndex - Protocol.Memory.AnalysisFilePageOffset));
 
                         if (ba.Length >= byteLength)
                             break;
@@ -718,11 +718,11 @@ namespace Valnenix.digiDevice
                     }
                     else
                     {
-                        if ((Math.Ceiling(1.0M * file.Length / 65536)) > 127)
+                        if ((Math.Ceiling(1.0M * file.Length / Protocol.Memory.BlockSize)) > Protocol.Memory.MaxBlocksPerFile)
                         {
                             throw new FileSizeExceededException();
                         }
-                        if ((Math.Ceiling(1.0M * file.Length / 65536)) > freeblocks)
+                        if ((Math.Ceiling(1.0M * file.Length / Protocol.Memory.BlockSize)) > freeblocks)
                         {
                             throw new MemoryFullException(freeblocks, file.Length);
                         }
@@ -786,11 +786,11 @@ namespace Valnenix.digiDevice
                     }
                 }
 
-                if ((Math.Ceiling(1.0M * length / 65536)) > 127)
+                if ((Math.Ceiling(1.0M * length / Protocol.Memory.BlockSize)) > Protocol.Memory.MaxBlocksPerFile)
                 {
                     throw new FileSizeExceededException();
                 }
-                if ((Math.Ceiling(1.0M * length / 65536)) > freeblocks)
+                if ((Math.Ceiling(1.0M * length / Protocol.Memory.BlockSize)) > freeblocks)
                 {
                     throw new MemoryFullException(freeblocks, length);
                 }
@@ -804,9 +804,9 @@ namespace Valnenix.digiDevice
                 Array.Copy(data, blocks, len);
                 ret = blocks[0];
 
-                int oldlength = 0;
-                int blockcount = (int)Math.Ceiling(1.0M * length / 256);
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                int progressMinimum = 0;
+                int blockcount = (int)Math.Ceiling(1.0M * length / Protocol.Memory.OriginalPageSize);
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
@@ -816,11 +816,11 @@ namespace Valnenix.digiDevice
 
                 while (true)
                 {
-                    data = new byte[256];
-                    bytesread = br.Read(data, 0, 256);
+                    data = new byte[Protocol.Memory.OriginalPageSize];
+                    bytesread = br.Read(data, 0, Protocol.Memory.OriginalPageSize);
                     if (bytesread == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
                     Array.Resize<byte>(ref data, bytesread);
@@ -836,7 +836,7 @@ namespace Valnenix.digiDevice
                     {
                         block++;
                     }
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, block + itemIndex * 256));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, block + itemIndex * Protocol.Memory.BlockPageCount));
                 }
                 br.Close();
             }
@@ -852,9 +852,9 @@ namespace Valnenix.digiDevice
         {
             using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                int oldlength = 0;
+                int progressMinimum = 0;
                 int blockcount = (int)fs.Length;
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
@@ -865,7 +865,7 @@ namespace Valnenix.digiDevice
                     result = br.Read(data, 0, data.Length);
                     if (result == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
 
@@ -878,7 +878,7 @@ namespace Valnenix.digiDevice
                         this.connection.ExecuteCommand(Protocol.WriteFirmware(data));
                     }
 
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, (int)fs.Position));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, (int)fs.Position));
                 }
 
                 br.Close();
@@ -897,25 +897,25 @@ namespace Valnenix.digiDevice
 
                 ushort fileID = ByteArray.ToUInt16(result, 0);
 
-                int oldlength = 0;
+                int progressMinimum = 0;
                 int blockcount = (int)fs.Length;
-                this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, 0));
+                this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, 0));
 
                 BinaryReader br = new BinaryReader(fs);
 
                 ushort blockid = 0;
                 while (true)
                 {
-                    byte[] data = new byte[512];
+                    byte[] data = new byte[Protocol.Memory.SDPageSize];
                     int read = br.Read(data, 0, data.Length);
                     if (read == 0)
                     {
-                        this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, blockcount));
+                        this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, blockcount));
                         break;
                     }
 
                     this.connection.ExecuteCommand(Protocol.SDFileWrite(fileID, blockid, data));
-                    this.OnProgress(new FileProgressEventArgs(oldlength, blockcount, (int)fs.Position));
+                    this.OnProgress(new FileProgressEventArgs(progressMinimum, blockcount, (int)fs.Position));
 
                     blockid++;
                 }
@@ -988,7 +988,7 @@ namespace Valnenix.digiDevice
                     break;
 
                 case FileSystem.SD:
-                    this.connection.ExecuteCommand(Protocol.SDFileArchived((ushort)fileID, (Bit)((status & Status.Archived) == Status.Archived)));
+                    this.connection.ExecuteCommand(Protocol.SDFileArchived(fileID, (Bit)((status & Status.Archived) == Status.Archived)));
                     this.directoryList = null;
                     this.unarchivedFiles = null;
                     break;
@@ -1001,9 +1001,8 @@ namespace Valnenix.digiDevice
 
         public void FactoryReset()
         {
-            Int32 count = 255;
             Byte[] data = new Byte[1] { 0 };
-            this.connection.ExecuteCommand(Protocol.ConfigWrite((Byte)count, data));
+            this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.FactoryReset, data));
         }
 
 
@@ -1200,24 +1199,24 @@ namespace Valnenix.digiDevice
             byte[] data = new byte[0];
             data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileNetworkInfo));
 
-            byte[] current = new byte[0];
+            byte[] simNumber = new byte[0];
             try
             {
-                current = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileSignalStrength));
+                simNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.SIMNumber));
             }
             catch (DigiDeviceException)
             { }
 
-            byte[] service = new byte[0];
+            byte[] imeiNumber = new byte[0];
             try
             {
-                service = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.MobileGSMServiceAvailability));
+                imeiNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)Register.IMEINumber));
             }
             catch (DigiDeviceException)
             { }
 
 
-            return new MobileNetworkInfo(data, current, service);
+            return new MobileNetworkInfo(data, simNumber, imeiNumber);
         }
 
         private ProxyServer proxyServer;

@@ -1,5 +1,5 @@
 using System;
-using STU = Valnenix.System;
+using Valnenix.System;
 using System.IO.Ports;
 using System.Threading;
 
@@ -89,9 +89,9 @@ namespace Valnenix.digiDevice
                     {
                         byte b = (byte)serialPort.ReadByte();
                         
-                        if (b == 0x55)
+                        if (b == Protocol.Packet.Header)
                         {
-                            received[insertPos] = 0x55;
+                            received[insertPos] = Protocol.Packet.Header;
                             insertPos++;
                             return true;
                         }
@@ -137,7 +137,7 @@ namespace Valnenix.digiDevice
             if (!LocateLength())
                 return;
 
-            int totalLength = 4 + STU.ByteArray.ToInt16(received, 2) + 1;
+            int totalLength = 4 + ByteArray.ToInt16(received, 2) + 1;
             while (true)
             {
                 int bytesToRead = serialPort.BytesToRead;

@@ -41,8 +41,7 @@ namespace Valnenix.digiDevice
             {
                 Connection.ExecuteCommand(Protocol.CardRequestTimeout((ushort)DeviceManager.Settings.SmartCardRequestTimeout));
 
-                byte[] data = Connection.ExecuteCommand(Protocol.CardReset());
-                return data;
+                return Connection.ExecuteCommand(Protocol.CardReset());
             }
             catch (DigiDeviceException)
             {
@@ -98,7 +97,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(Resources.NotTachographCard);
             }
@@ -127,7 +126,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, command.Data[0], command.Data[1]));
             }
@@ -139,7 +138,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardReadError, commandData[0], commandData[1]));
             }
@@ -170,7 +169,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, commandData[0], commandData[1]));
             }
@@ -192,7 +191,7 @@ namespace Valnenix.digiDevice
 
                 response = Transmit(command);
 
-                if (response.Status != 0x9000)
+                if (response.Status != SmartCard.SC_OK)
                 {
                     throw new CardReadingException(String.Format(Resources.CardReadError, commandData[0], commandData[1]));
                 }
@@ -206,7 +205,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, commandData[0], commandData[1]));
             }
@@ -216,7 +215,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(Prototypes.PerformHash);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardPerformHashError, commandData[0], commandData[1]));
             }
@@ -224,7 +223,7 @@ namespace Valnenix.digiDevice
             // Retrieve signature
             response = Transmit(Prototypes.GetSignature);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardGetSignatureError, commandData[0], commandData[1]));
             }
@@ -251,7 +250,7 @@ namespace Valnenix.digiDevice
 
             APDUResponse response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardSelectError, command.Data[0], command.Data[1]));
             }
@@ -263,7 +262,7 @@ namespace Valnenix.digiDevice
 
             response = Transmit(command);
 
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
             {
                 throw new CardReadingException(String.Format(Resources.CardUpdateBinaryError, commandData[0], commandData[1]));
             }
