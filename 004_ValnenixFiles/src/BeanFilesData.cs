@@ -854,15 +854,15 @@ namespace Valnenix.Files
 			this.workshopCardNumber = new FullCardNumber(Valnenix.System.ByteArray.Subbyte(data, 73, 18));
 			this.workshopCardExpiryDate = Valnenix.System.ByteArray.ToTimeReal(data, 91);
 			this.vehicleIdentificationNumber = Valnenix.System.ByteArray.ToIA5String(data, 95, 17);
-			this.vehicleRegistrationNation = (byte)Valnenix.System.ByteArray.ToUInt8(data, 112);
+			this.vehicleRegistrationNation = Valnenix.System.ByteArray.ToUInt8(data, 112);
 			this.vehicleRegistrationNumber = Valnenix.System.ByteArray.ToString(data, 113, 14);
 			// Three 2-byte constants follow the registration at offsets 127, 129 and 131, each
 			// narrowed to ushort for the field.
-			this.wVehicleCharacteristicConstant = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 127);
-			this.kConstantOfRecordingEquipment = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 129);
-			this.lTyreCircumference = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 131);
+			this.wVehicleCharacteristicConstant = Valnenix.System.ByteArray.ToUInt16(data, 127);
+			this.kConstantOfRecordingEquipment = Valnenix.System.ByteArray.ToUInt16(data, 129);
+			this.lTyreCircumference = Valnenix.System.ByteArray.ToUInt16(data, 131);
 			this.tyreSize = Valnenix.System.ByteArray.ToIA5String(data, 133, 15);
-			this.authorisedSpeed = (byte) Valnenix.System.ByteArray.ToUInt8(data, 148);
+			this.authorisedSpeed = Valnenix.System.ByteArray.ToUInt8(data, 148);
 			// Two 3-byte odometers at 149 and 152 precede three 4-byte times at 155, 159 and 163.
 			this.oldOdometerValue = Valnenix.System.ByteArray.ToUInt24(data, 149);
 			this.newOdometerValue = Valnenix.System.ByteArray.ToUInt24(data, 152);

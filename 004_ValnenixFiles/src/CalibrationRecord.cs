@@ -29,13 +29,13 @@ namespace Valnenix.Files {
         internal CalibrationRecord(byte[] data) {
             calibrationPurpose = (CalibrationPurpose)ByteArray.ToUInt8(data, 0); ;
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 1, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 18); ;
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 18);
             vehicleRegistrationNumber = ByteArray.ToString(data, 19, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 33);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 35);
             lTyreCircumference = ByteArray.ToUInt16(data, 37);
             tyreSize = ByteArray.ToIA5String(data, 39, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 54);
+            authorisedSpeed = ByteArray.ToUInt8(data, 54);
             oldOdometerValue = ByteArray.ToUInt24(data, 55);
             newOdometerValue = ByteArray.ToUInt24(data, 58);
             oldTimeValue = ByteArray.ToTimeReal(data, 61);

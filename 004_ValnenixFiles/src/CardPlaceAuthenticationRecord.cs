@@ -61,8 +61,8 @@ namespace Valnenix.Files
         /// <param name="data">Données brutes à partir desquelles sont extraits les données.</param>
         internal CardBorderCrossingRecord(byte[] data)
         {
-            countryLeft = (byte)ByteArray.ToUInt8(data, 0);
-            countryEntered = (byte)ByteArray.ToUInt8(data, 1);
+            countryLeft = ByteArray.ToUInt8(data, 0);
+            countryEntered = ByteArray.ToUInt8(data, 1);
             gnssPlaceAuthRecordTimestamp = ByteArray.ToTimeReal(data, 2);
             gnssPlaceAuthRecordAccuracy = ((decimal)ByteArray.ToUInt8(data, 6)) / 10;
             gnssPlaceAuthRecordGeoCoordinates = ByteArray.ToGeoCoordinates(data, 7);

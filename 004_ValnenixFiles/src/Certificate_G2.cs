@@ -62,7 +62,7 @@ namespace Valnenix.Files
         {
             this.data = data;
 
-            for (int pos = 0; pos < (int)data.Length; )
+            for (int pos = 0; pos < data.Length; )
             {
                 int start = pos;
                 uint carTag = data[pos];                                                                                        // two byte tag?

@@ -9,7 +9,7 @@ namespace Valnenix.Files
 
         internal SealDataCard(byte[] data)
         {
-            this.noOfSealRecords = (byte)ByteArray.ToUInt8(data, 0);
+            this.noOfSealRecords = ByteArray.ToUInt8(data, 0);
             this.sealRecords = new SealRecord[5];
 
             for (var i = 0; i < this.sealRecords.Length; i++)

@@ -136,13 +136,13 @@ namespace Valnenix.Files
             workshopCardNumber = new FullCardNumber(ByteArray.Subbyte(data, 73, 18));
             workshopCardExpiryDate = ByteArray.ToTimeReal(data, 91);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 95, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 112);
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 112);
             vehicleRegistrationNumber = ByteArray.ToString(data, 113, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 127);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 129);
             lTyreCircumference = (ushort)(ByteArray.ToUInt16(data, 131) * 0.125);
             tyreSize = ByteArray.ToIA5String(data, 133, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 148);
+            authorisedSpeed = ByteArray.ToUInt8(data, 148);
             oldOdometerValue = ByteArray.ToUInt24(data, 149);
             newOdometerValue = ByteArray.ToUInt24(data, 152);
             oldTimeValue = ByteArray.ToTimeReal(data, 155);
@@ -192,13 +192,13 @@ namespace Valnenix.Files
             workshopCardNumber = new FullCardNumber(ByteArray.Subbyte(data, 73, 18));
             workshopCardExpiryDate = ByteArray.ToTimeReal(data, 91);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 95, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 112);
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 112);
             vehicleRegistrationNumber = ByteArray.ToString(data, 113, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 127);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 129);
             lTyreCircumference = (ushort)(ByteArray.ToUInt16(data, 131) * 0.125);
             tyreSize = ByteArray.ToIA5String(data, 133, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 148);
+            authorisedSpeed = ByteArray.ToUInt8(data, 148);
             oldOdometerValue = ByteArray.ToUInt24(data, 149);
             newOdometerValue = ByteArray.ToUInt24(data, 152);
             oldTimeValue = ByteArray.ToTimeReal(data, 155);
@@ -255,13 +255,13 @@ namespace Valnenix.Files
             workshopCardNumber = new FullCardNumber(ByteArray.Subbyte(data, 73, 18));
             workshopCardExpiryDate = ByteArray.ToTimeReal(data, 91);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 95, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 112);
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 112);
             vehicleRegistrationNumber = ByteArray.ToString(data, 113, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 127);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 129);
             lTyreCircumference = (ushort)(ByteArray.ToUInt16(data, 131) * 0.125);
             tyreSize = ByteArray.ToIA5String(data, 133, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 148);
+            authorisedSpeed = ByteArray.ToUInt8(data, 148);
             oldOdometerValue = ByteArray.ToUInt24(data, 149);
             newOdometerValue = ByteArray.ToUInt24(data, 152);
             oldTimeValue = ByteArray.ToTimeReal(data, 155);
@@ -272,7 +272,7 @@ namespace Valnenix.Files
             rcmSerialNumber = new ExtendedSerialNumber(ByteArray.Subbyte(data, 183, 8));
             sealDataVu = new SealDataVu(ByteArray.Subbyte(data, 191, 55));
             byDefaultLoadType = (LoadType)ByteArray.ToUInt8(data, 246);
-            calibrationCountry = (byte)ByteArray.ToUInt8(data, 247);
+            calibrationCountry = ByteArray.ToUInt8(data, 247);
             calibrationCountryTimestamp = ByteArray.ToTimeReal(data, 248);
         }
     }

@@ -8,7 +8,7 @@ namespace Valnenix.Files
         internal VUBorderCrossingRecordCollection(FileContent fileContent)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                Add(new VUBorderCrossingRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+                Add(new VUBorderCrossingRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }        
     }
 
@@ -36,8 +36,8 @@ namespace Valnenix.Files
         {
             driverSlotCardNumberAndGeneration = new FullCardNumberAndGeneration(ByteArray.Subbyte(data, 0, 19));
             codriverSlotCardNumberAndGeneration = new FullCardNumberAndGeneration(ByteArray.Subbyte(data, 19, 19));
-            countryLeft = (byte) ByteArray.ToUInt8(data, 38);
-            countryEntered = (byte) ByteArray.ToUInt8(data, 39);
+            countryLeft = ByteArray.ToUInt8(data, 38);
+            countryEntered = ByteArray.ToUInt8(data, 39);
             gnssPlaceAuthRecordTimestamp = ByteArray.ToTimeReal(data, 40);
             gnssPlaceAuthRecordAccuracy = ByteArray.ToUInt8(data, 44) / 10m;
             gnssPlaceAuthRecordGeoCoordinates = ByteArray.ToGeoCoordinates(data, 45);

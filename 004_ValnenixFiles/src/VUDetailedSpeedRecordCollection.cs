@@ -8,7 +8,7 @@ namespace Valnenix.Files
             base(fileContent.contents)
         {
 			for (int i = 0; i < fileContent.noOfRecords; i++)
-				InnerList.Add(new VUSpeedRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+				InnerList.Add(new VUSpeedRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }
 		
 		public int IndexOf(TimeReal date)

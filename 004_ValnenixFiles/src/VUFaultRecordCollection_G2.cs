@@ -10,7 +10,7 @@ namespace Valnenix.Files
             : base(fileContent.contents)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                InnerList.Add(new VUFaultRecord_G2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));            
+                InnerList.Add(new VUFaultRecord_G2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));            
         }        
         
     }

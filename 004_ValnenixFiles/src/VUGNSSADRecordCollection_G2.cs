@@ -8,7 +8,7 @@ namespace Valnenix.Files
         internal VUGNSSADRecordCollection_G2(FileContent fileContent)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                Add(new VUGNSSADRecord_G2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+                Add(new VUGNSSADRecord_G2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }        
     }
 

@@ -8,7 +8,7 @@ namespace Valnenix.Files
         internal VULoadUnloadRecordCollection(FileContent fileContent)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                Add(new VULoadUnloadRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+                Add(new VULoadUnloadRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }
     }
 

@@ -8,7 +8,7 @@ namespace Valnenix.Files
         internal VUPlaceDailyWorkPeriodRecordCollection_G2v2(FileContent fileContent)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                Add(new VUPlaceDailyWorkPeriodRecord_G2v2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+                Add(new VUPlaceDailyWorkPeriodRecord_G2v2(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }        
     }
 

@@ -8,7 +8,7 @@ namespace Valnenix.Files
         internal VUSpecificConditionRecordCollection(FileContent fileContent)
         {
             for (int i = 0; i < fileContent.noOfRecords; i++)
-                Add(new SpecificConditionRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, (int) fileContent.fileLength)));
+                Add(new SpecificConditionRecord(ByteArray.Subbyte(fileContent.contents, i * fileContent.fileLength, fileContent.fileLength)));
         }        
     }
 }

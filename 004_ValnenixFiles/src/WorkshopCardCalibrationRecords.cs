@@ -85,13 +85,13 @@ namespace Valnenix.Files
         {
             calibrationPurpose = (CalibrationPurpose)ByteArray.ToUInt8(data, 0);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 1, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 18);
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 18);
             vehicleRegistrationNumber = ByteArray.ToString(data, 19, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 33);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 35);
             lTyreCircumference = (ushort)(ByteArray.ToUInt16(data, 37) * 0.125);
             tyreSize = ByteArray.ToIA5String(data, 39, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 54);
+            authorisedSpeed = ByteArray.ToUInt8(data, 54);
             oldOdometerValue = ByteArray.ToUInt24(data, 55);
             newOdometerValue = ByteArray.ToUInt24(data, 58);
             oldTimeValue = ByteArray.ToTimeReal(data, 61);
@@ -193,13 +193,13 @@ namespace Valnenix.Files
         {
             calibrationPurpose = (CalibrationPurpose)ByteArray.ToUInt8(data, 0);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 1, 17);
-            vehicleRegistrationNation = (byte)ByteArray.ToUInt8(data, 18);
+            vehicleRegistrationNation = ByteArray.ToUInt8(data, 18);
             vehicleRegistrationNumber = ByteArray.ToString(data, 19, 14);
             wVehicleCharacteristicConstant = ByteArray.ToUInt16(data, 33);
             kConstantOfRecordingEquipment = ByteArray.ToUInt16(data, 35);
             lTyreCircumference = (ushort)(ByteArray.ToUInt16(data, 37) * 0.125);
             tyreSize = ByteArray.ToIA5String(data, 39, 15);
-            authorisedSpeed = (byte)ByteArray.ToUInt8(data, 54);
+            authorisedSpeed = ByteArray.ToUInt8(data, 54);
             oldOdometerValue = ByteArray.ToUInt24(data, 55);
             newOdometerValue = ByteArray.ToUInt24(data, 58);
             oldTimeValue = ByteArray.ToTimeReal(data, 61);
@@ -270,7 +270,7 @@ namespace Valnenix.Files
             oldTimeValue = ByteArray.ToTimeReal(data, 0);
             vehicleIdentificationNumber = ByteArray.ToIA5String(data, 4, 17);
             byDefaultLoadType = (LoadType)ByteArray.ToUInt8(data, 21);
-            calibrationCountry = (byte)ByteArray.ToUInt8(data, 22);
+            calibrationCountry = ByteArray.ToUInt8(data, 22);
             calibrationCountryTimestamp = ByteArray.ToTimeReal(data, 23);
         }
     }
