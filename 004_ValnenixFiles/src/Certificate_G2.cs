@@ -65,57 +65,57 @@ namespace Valnenix.Files
             for (int pos = 0; pos < data.Length; )
             {
                 int start = pos;
-                uint carTag = data[pos];                                                                                        // two byte tag?
-                if ((carTag & 0x001F) == 0x001F)
+                uint tag = data[pos];                                                                                           // two byte tag?
+                if ((tag & 0x001F) == 0x001F)
                 {
                     pos++;
                     if (pos >= data.Length) break;
-                    carTag = carTag * 0x100 + data[pos];
+                    tag = tag * 0x100 + data[pos];
                 }
                 pos++;
                 if (pos >= data.Length) break;
 
-                int lenght;
+                int length;
                 if ((data[pos] & 0x80) == 0x80)
                 {
                     int lengthBytes = data[pos] & 0x7F;
                     if (lengthBytes > 4 || lengthBytes > data.Length - pos - 1) break;
                     uint encodedLength = ByteArray.ToUInt32(data, pos + 1, lengthBytes);
                     if (encodedLength > (uint)data.Length) break;
-                    lenght = (int)encodedLength;
+                    length = (int)encodedLength;
                     pos += lengthBytes;
                 }
-                else lenght = data[pos];
+                else length = data[pos];
                 pos++;
 
-                if (lenght > data.Length - pos) break;
+                if (length > data.Length - pos) break;
 
-                switch (carTag)
+                switch (tag)
                 {
                     //Certificate
-                    case 0x7F21: lenght = 0; break;
-                    case 0x7F4E: certificateBody = ByteArray.Subbyte(data, start, pos + lenght - start); lenght = 0; break;
+                    case 0x7F21: length = 0; break;
+                    case 0x7F4E: certificateBody = ByteArray.Subbyte(data, start, pos + length - start); length = 0; break;
 
                     //Various
-                    case 0x5F29: certificateProfileIdentifier = ByteArray.ToUInt32(data, pos, lenght); break;
-                    case 0x42: certificateAuthorityReference = ByteArray.Subbyte(data, pos, lenght); break;
-                    case 0x5F4C: certificateHolderAuthorisation = ByteArray.Subbyte(data, pos, lenght); break;
+                    case 0x5F29: certificateProfileIdentifier = ByteArray.ToUInt32(data, pos, length); break;
+                    case 0x42: certificateAuthorityReference = ByteArray.Subbyte(data, pos, length); break;
+                    case 0x5F4C: certificateHolderAuthorisation = ByteArray.Subbyte(data, pos, length); break;
 
                     //Public key
-                    case 0x7F49: lenght = 0; break;
-                    case 0x06: domainParameters = ByteArray.ToObjectIdentifier(data, pos, lenght); break;
-                    case 0x86: publicPoint = ByteArray.Subbyte(data, pos, lenght); break;
+                    case 0x7F49: length = 0; break;
+                    case 0x06: domainParameters = ByteArray.ToObjectIdentifier(data, pos, length); break;
+                    case 0x86: publicPoint = ByteArray.Subbyte(data, pos, length); break;
 
                     //Certificate holder authorization
-                    case 0x5F20: certificateHolderReference = ByteArray.Subbyte(data, pos, lenght); break;
+                    case 0x5F20: certificateHolderReference = ByteArray.Subbyte(data, pos, length); break;
                     case 0x5F25: if (data.Length - pos >= 4) certificateEffectiveDate = ByteArray.ToTimeReal(data, pos); break;
                     case 0x5F24: if (data.Length - pos >= 4) certificateExpirationDate = ByteArray.ToTimeReal(data, pos); break;
 
                     //Certificate Signature
-                    case 0x5F37: certificateSignature = ByteArray.Subbyte(data, pos, lenght); break;
+                    case 0x5F37: certificateSignature = ByteArray.Subbyte(data, pos, length); break;
                 }
 
-                pos += lenght;
+                pos += length;
             }
 
         }
