@@ -318,8 +318,8 @@ namespace Valnenix.Files
         private bool readCardFile()
         {
             this.FileContents = new FileContents();
-            string tag = "";
-            int fileLength = 0;
+            string fileID = "";
+            int fileOccurrence = 0;
 
             try
             {
@@ -333,9 +333,9 @@ namespace Valnenix.Files
 
                 while (offset < this.data.Length)
                 {
-                    tag = ByteArray.ToHexString(this.data, offset, 2);
-                    fileLength = ByteArray.ToUInt8(this.data, offset + 2);
-                    FileContent fileContent = new FileContent(tag, fileLength, ByteArray.ToUInt16(this.data, offset + 3));
+                    fileID = ByteArray.ToHexString(this.data, offset, 2);
+                    fileOccurrence = ByteArray.ToUInt8(this.data, offset + 2);
+                    FileContent fileContent = new FileContent(fileID, fileOccurrence, ByteArray.ToUInt16(this.data, offset + 3));
                     fileContent.contents = ByteArray.Subbyte(this.data, offset + 5, fileContent.fileLength);
                     this.FileContents.Add(fileContent);
                     offset += 5 + fileContent.fileLength;
@@ -345,7 +345,7 @@ namespace Valnenix.Files
             }
             catch (Exception ex)
             {
-                Exception pEx = new ApplicationException(string.Format(Resources.CardParseException, tag, fileLength), ex);
+                Exception pEx = new ApplicationException(string.Format(Resources.CardParseException, fileID, fileOccurrence), ex);
                 this.FileParseException = new ReadFileException(Resources.CardReadFileException, pEx);
                 return false;
             }
