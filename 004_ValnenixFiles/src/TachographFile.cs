@@ -747,11 +747,11 @@ namespace Valnenix.Files
             {
                 var recordHeader = ByteArray.Subbyte(this.data, ptr, 5);
                 var recordType = ((RecordType)ByteArray.ToUInt8(this.data, ptr));
-                var noOfRecords = ByteArray.ToUInt16(this.data, ptr + 1);
-                var recordLength = ByteArray.ToUInt16(this.data, ptr + 3);
-                var recordArrayLength = noOfRecords * recordLength;
+                var recordSize = ByteArray.ToUInt16(this.data, ptr + 1);
+                var noOfRecords = ByteArray.ToUInt16(this.data, ptr + 3);
+                var recordArrayLength = recordSize * noOfRecords;
 
-                FileContent fileContent = new FileContent(fileID, recordType.ToString(), occurrence, recordLength, noOfRecords);
+                FileContent fileContent = new FileContent(fileID, recordType.ToString(), occurrence, noOfRecords, recordSize);
                 fileContent.contents = ByteArray.Subbyte(this.data, ptr + 5, recordArrayLength);
                 this.FileContents.Add(fileContent);
 
