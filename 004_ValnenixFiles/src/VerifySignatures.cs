@@ -107,12 +107,12 @@ namespace Valnenix.Files {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateAuthorityException, "CACertificate")));
             }
 
-            byte[] CA_P = EC_Root.RSAPublicKey.Perform(CA_EC.signature);
-            if (CA_P.Length == 0 || CA_P[0] != 0x6A || CA_P[CA_P.Length - 1] != 0xBC) {
+            byte[] caCertificatePlain = EC_Root.RSAPublicKey.Perform(CA_EC.signature);
+            if (caCertificatePlain.Length == 0 || caCertificatePlain[0] != 0x6A || caCertificatePlain[caCertificatePlain.Length - 1] != 0xBC) {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateSignatureException, "CACertificate")));
             }
 
-            if (!CA_EC.Decrypt(CA_P.Subbyte(1, 106), CA_P.Subbyte(107, 20))) {
+            if (!CA_EC.Decrypt(caCertificatePlain.Subbyte(1, 106), caCertificatePlain.Subbyte(107, 20))) {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateContentsException, "CACertificate")));
             }
 
@@ -126,12 +126,12 @@ namespace Valnenix.Files {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateAuthorityException, "CardCertificate")));
             }
 
-            byte[] CS_P = CA_EC.Certificate.RSAPublicKey.Perform(Card_EC.signature);
-            if (CS_P.Length == 0 || CS_P[0] != 0x6A || CS_P[CS_P.Length - 1] != 0xBC) {
+            byte[] cardCertificatePlain = CA_EC.Certificate.RSAPublicKey.Perform(Card_EC.signature);
+            if (cardCertificatePlain.Length == 0 || cardCertificatePlain[0] != 0x6A || cardCertificatePlain[cardCertificatePlain.Length - 1] != 0xBC) {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateSignatureException, "CardCertificate")));
             }
 
-            if (!Card_EC.Decrypt(CS_P.Subbyte(1, 106), CS_P.Subbyte(107, 20))) {
+            if (!Card_EC.Decrypt(cardCertificatePlain.Subbyte(1, 106), cardCertificatePlain.Subbyte(107, 20))) {
                 return new VerifySignatureResult(new VerifySignatureException(String.Format(Properties.Resources.CertificateContentsException, "CardCertificate")));
             }
 
@@ -143,13 +143,13 @@ namespace Valnenix.Files {
                     // 検証する
                     byte[] signature = Card_EC.Certificate.RSAPublicKey.Perform(fcSignature.contents);
 
-                    byte[] encryptedFileSignature;
+                    byte[] fileHash;
 
                     using (SHA1CryptoServiceProvider sha1CryptoServiceProvider = new SHA1CryptoServiceProvider()) {
-                        encryptedFileSignature = sha1CryptoServiceProvider.ComputeHash(fcFileData.contents);
+                        fileHash = sha1CryptoServiceProvider.ComputeHash(fcFileData.contents);
                     }
 
-                    if (signature.Length == 0x7F && signature.Subbyte(107, 20).SequenceEqual(encryptedFileSignature) && signature.Subbyte(92, 15).SequenceEqual(new byte[] { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 }) && signature.Subbyte(1, 90).SequenceEqual(SignaturePadding)) {
+                    if (signature.Length == 0x7F && signature.Subbyte(107, 20).SequenceEqual(fileHash) && signature.Subbyte(92, 15).SequenceEqual(new byte[] { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 }) && signature.Subbyte(1, 90).SequenceEqual(SignaturePadding)) {
                         result.AddSuccess(fileID, 0);
                     }
                     else {
@@ -331,13 +331,13 @@ namespace Valnenix.Files {
                         //検証する
                         byte[] signature = vuCertificateEC.Certificate.RSAPublicKey.Perform(fcSignature.contents);
 
-                        byte[] encryptedFileSignature;
+                        byte[] sectionHash;
 
                         using (SHA1CryptoServiceProvider sha1CryptoServiceProvider = new SHA1CryptoServiceProvider()) {
-                            encryptedFileSignature = sha1CryptoServiceProvider.ComputeHash(fcSectionData.contents);
+                            sectionHash = sha1CryptoServiceProvider.ComputeHash(fcSectionData.contents);
                         }
 
-                        if (signature.Length == 0x7F && signature.Subbyte(107, 20).SequenceEqual(encryptedFileSignature) && signature.Subbyte(92, 15).SequenceEqual(new byte[] { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 }) && signature.Subbyte(1, 90).SequenceEqual(SignaturePadding)) {
+                        if (signature.Length == 0x7F && signature.Subbyte(107, 20).SequenceEqual(sectionHash) && signature.Subbyte(92, 15).SequenceEqual(new byte[] { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 }) && signature.Subbyte(1, 90).SequenceEqual(SignaturePadding)) {
                             result.AddSuccess(fileId, i);
                         } else {
                             if (result.Exception == null) {
