@@ -345,8 +345,8 @@ namespace Valnenix.Files
             }
             catch (Exception ex)
             {
-                Exception pEx = new ApplicationException(string.Format(Resources.CardParseException, fileID, fileOccurrence), ex);
-                this.FileParseException = new ReadFileException(Resources.CardReadFileException, pEx);
+                Exception parseException = new ApplicationException(string.Format(Resources.CardParseException, fileID, fileOccurrence), ex);
+                this.FileParseException = new ReadFileException(Resources.CardReadFileException, parseException);
                 return false;
             }
         }
@@ -445,8 +445,8 @@ namespace Valnenix.Files
             }
             catch (Exception ex)
             {
-                Exception cEx = new ApplicationException(string.Format(Resources.VehicleUnitParseException, fileID), ex);
-                this.FileParseException = new ReadFileException(Resources.VehicleUnitReadFileException, cEx);
+                Exception parseException = new ApplicationException(string.Format(Resources.VehicleUnitParseException, fileID), ex);
+                this.FileParseException = new ReadFileException(Resources.VehicleUnitReadFileException, parseException);
                 return false;
             }
         }
