@@ -40,22 +40,22 @@ namespace Valnenix.Files
         {
             get
             {
-                VehicleIdentificationNumber dm1 = (VehicleIdentificationNumber)GetDataModel("7631", RecordType.VehicleIdentificationNumber, 0);
-                if (dm1 != null)
+                VehicleIdentificationNumber g2v2 = (VehicleIdentificationNumber)GetDataModel("7631", RecordType.VehicleIdentificationNumber, 0);
+                if (g2v2 != null)
                 {
-                    return dm1.vehicleIdentificationNumber;
+                    return g2v2.vehicleIdentificationNumber;
                 }
 
-                VehicleIdentificationNumber dm1R = (VehicleIdentificationNumber)GetDataModel("7621", RecordType.VehicleIdentificationNumber, 0);
-                if (dm1R != null)
+                VehicleIdentificationNumber g2 = (VehicleIdentificationNumber)GetDataModel("7621", RecordType.VehicleIdentificationNumber, 0);
+                if (g2 != null)
                 {
-                    return dm1R.vehicleIdentificationNumber;
+                    return g2.vehicleIdentificationNumber;
                 }
 
-                VehicleIdentification dm1_ = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
-                if (dm1_ != null)
+                VehicleIdentification g1 = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
+                if (g1 != null)
                 {
-                    return dm1_.vehicleIdentificationNumber;
+                    return g1.vehicleIdentificationNumber;
                 }
 
                 return "";
@@ -66,22 +66,22 @@ namespace Valnenix.Files
         {
             get
             {
-                VehicleRegistrationIdentification dm1 = (VehicleRegistrationIdentification)GetDataModel("7631", RecordType.VehicleRegistrationIdentification, 0);
-                if (dm1 != null)
+                VehicleRegistrationIdentification g2v2 = (VehicleRegistrationIdentification)GetDataModel("7631", RecordType.VehicleRegistrationIdentification, 0);
+                if (g2v2 != null)
                 {
-                    return dm1.vehicleRegistrationNumber;
+                    return g2v2.vehicleRegistrationNumber;
                 }
 
-                VehicleRegistrationNumber dm1R = (VehicleRegistrationNumber)GetDataModel("7621", RecordType.VehicleRegistrationNumber, 0);
-                if (dm1R != null)
+                VehicleRegistrationNumber g2 = (VehicleRegistrationNumber)GetDataModel("7621", RecordType.VehicleRegistrationNumber, 0);
+                if (g2 != null)
                 {
-                    return dm1R.vehicleRegistrationNumber;
+                    return g2.vehicleRegistrationNumber;
                 }
 
-                VehicleIdentification dm1_ = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
-                if (dm1_ != null)
+                VehicleIdentification g1 = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
+                if (g1 != null)
                 {
-                    return dm1_.vehicleRegistrationNumber;
+                    return g1.vehicleRegistrationNumber;
                 }
 
                 return "";
@@ -92,16 +92,16 @@ namespace Valnenix.Files
         {
             get
             {
-                VehicleRegistrationIdentification dm1 = (VehicleRegistrationIdentification)GetDataModel("7631", RecordType.VehicleRegistrationIdentification, 0);
-                if (dm1 != null)
+                VehicleRegistrationIdentification g2v2 = (VehicleRegistrationIdentification)GetDataModel("7631", RecordType.VehicleRegistrationIdentification, 0);
+                if (g2v2 != null)
                 {
-                    return NationAlpha.GetNationAlpha(dm1.vehicleRegistrationNation);
+                    return NationAlpha.GetNationAlpha(g2v2.vehicleRegistrationNation);
                 }
 
-                VehicleIdentification dm1_ = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
-                if (dm1_ != null)
+                VehicleIdentification g1 = (VehicleIdentification)GetDataModel("7601", "VehicleIdentification", 0);
+                if (g1 != null)
                 {
-                    return NationAlpha.GetNationAlpha(dm1_.vehicleRegistrationNation);
+                    return NationAlpha.GetNationAlpha(g1.vehicleRegistrationNation);
                 }
 
                 // try to find one from VU Calibration Record.
