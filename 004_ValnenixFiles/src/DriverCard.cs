@@ -52,17 +52,12 @@ namespace Valnenix.Files
 			{
 				if (activityDailyRecords == null)
 				{
-					DriverCard driverCard = this;
 					ActivityDailyRecordCollection activityDailyRecordCollection = (ActivityDailyRecordCollection)GetDataModel("0504", 0);
 					if (activityDailyRecordCollection == null)
 					{
 						activityDailyRecordCollection = (ActivityDailyRecordCollection)GetDataModel("0504", 2);
-						if (activityDailyRecordCollection == null)
-						{
-							activityDailyRecordCollection = null;
-						}
 					}
-					driverCard.activityDailyRecords = activityDailyRecordCollection;
+					this.activityDailyRecords = activityDailyRecordCollection;
 				}
 				return activityDailyRecords;
 			}
@@ -74,17 +69,12 @@ namespace Valnenix.Files
 			{
 				if (driverCardIdentification == null)
 				{
-					DriverCard driverCard = this;
 					DriverCardIdentification driverCardIdentification = (DriverCardIdentification)GetDataModel("0520", 2);
 					if (driverCardIdentification == null)
 					{
 						driverCardIdentification = (DriverCardIdentification)GetDataModel("0520", 0);
-						if (driverCardIdentification == null)
-						{
-							driverCardIdentification = null;
-						}
 					}
-					driverCard.driverCardIdentification = driverCardIdentification;
+					this.driverCardIdentification = driverCardIdentification;
 				}
 				return driverCardIdentification;
 			}
@@ -96,17 +86,12 @@ namespace Valnenix.Files
 			{
 				if (drivingLicenceInfo == null)
 				{
-					DriverCard driverCard = this;
 					DrivingLicenceInfo drivingLicenceInfo = (DrivingLicenceInfo)GetDataModel("0521", 2);
 					if (drivingLicenceInfo == null)
 					{
 						drivingLicenceInfo = (DrivingLicenceInfo)GetDataModel("0521", 0);
-						if (drivingLicenceInfo == null)
-						{
-							drivingLicenceInfo = null;
-						}
 					}
-					driverCard.drivingLicenceInfo = drivingLicenceInfo;
+					this.drivingLicenceInfo = drivingLicenceInfo;
 				}
 				return drivingLicenceInfo;
 			}
