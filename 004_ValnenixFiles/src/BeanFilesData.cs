@@ -170,7 +170,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (EventRecord)collection[index];
 				return true;
 			} 
@@ -236,7 +236,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (FaultRecord)collection[index];
 				return true;
 			} 
@@ -355,7 +355,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (SpecificConditionRecord)collection[index];
 				return true;
 			} 
@@ -477,7 +477,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (VehiclesUsedRecord)collection[index];
 				return true;
 			} 
@@ -1011,7 +1011,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (CompanyLockRecord)collection[index];
 				return true;
 			} 
@@ -1105,7 +1105,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (DayOfActivityRecord)collection[index];
 				return true;
 			} 
@@ -1200,7 +1200,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (CardIWDataRecord)collection[index];
 				return true;
 			} 
@@ -1296,7 +1296,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (VUCalibrationRecord)collection[index];
 				return true;
 			} 
