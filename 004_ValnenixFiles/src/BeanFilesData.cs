@@ -170,7 +170,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (EventRecord)collection[index];
 				return true;
 			} 
@@ -236,7 +236,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (FaultRecord)collection[index];
 				return true;
 			} 
@@ -355,7 +355,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (SpecificConditionRecord)collection[index];
 				return true;
 			} 
@@ -477,7 +477,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (VehiclesUsedRecord)collection[index];
 				return true;
 			} 
@@ -854,15 +854,15 @@ namespace Valnenix.Files
 			this.workshopCardNumber = new FullCardNumber(Valnenix.System.ByteArray.Subbyte(data, 73, 18));
 			this.workshopCardExpiryDate = Valnenix.System.ByteArray.ToTimeReal(data, 91);
 			this.vehicleIdentificationNumber = Valnenix.System.ByteArray.ToIA5String(data, 95, 17);
-			this.vehicleRegistrationNation = (byte)Valnenix.System.ByteArray.ToUInt8(data, 112);
+			this.vehicleRegistrationNation = Valnenix.System.ByteArray.ToUInt8(data, 112);
 			this.vehicleRegistrationNumber = Valnenix.System.ByteArray.ToString(data, 113, 14);
 			// Three 2-byte constants follow the registration at offsets 127, 129 and 131, each
 			// narrowed to ushort for the field.
-			this.wVehicleCharacteristicConstant = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 127);
-			this.kConstantOfRecordingEquipment = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 129);
-			this.lTyreCircumference = (ushort) Valnenix.System.ByteArray.ToUInt16(data, 131);
+			this.wVehicleCharacteristicConstant = Valnenix.System.ByteArray.ToUInt16(data, 127);
+			this.kConstantOfRecordingEquipment = Valnenix.System.ByteArray.ToUInt16(data, 129);
+			this.lTyreCircumference = Valnenix.System.ByteArray.ToUInt16(data, 131);
 			this.tyreSize = Valnenix.System.ByteArray.ToIA5String(data, 133, 15);
-			this.authorisedSpeed = (byte) Valnenix.System.ByteArray.ToUInt8(data, 148);
+			this.authorisedSpeed = Valnenix.System.ByteArray.ToUInt8(data, 148);
 			// Two 3-byte odometers at 149 and 152 precede three 4-byte times at 155, 159 and 163.
 			this.oldOdometerValue = Valnenix.System.ByteArray.ToUInt24(data, 149);
 			this.newOdometerValue = Valnenix.System.ByteArray.ToUInt24(data, 152);
@@ -1011,7 +1011,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (CompanyLockRecord)collection[index];
 				return true;
 			} 
@@ -1105,7 +1105,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (DayOfActivityRecord)collection[index];
 				return true;
 			} 
@@ -1200,7 +1200,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (CardIWDataRecord)collection[index];
 				return true;
 			} 
@@ -1296,7 +1296,7 @@ namespace Valnenix.Files
 		{
 			if(index < collection.Count - 1) 
 			{ // still more records to process
-				index = ++index;
+				index++;
 				this.currentElement = (VUCalibrationRecord)collection[index];
 				return true;
 			} 

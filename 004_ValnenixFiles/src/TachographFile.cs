@@ -318,8 +318,8 @@ namespace Valnenix.Files
         private bool readCardFile()
         {
             this.FileContents = new FileContents();
-            string tag = "";
-            int fileLength = 0;
+            string fileID = "";
+            int fileOccurrence = 0;
 
             try
             {
@@ -333,9 +333,9 @@ namespace Valnenix.Files
 
                 while (offset < this.data.Length)
                 {
-                    tag = ByteArray.ToHexString(this.data, offset, 2);
-                    fileLength = ByteArray.ToUInt8(this.data, offset + 2);
-                    FileContent fileContent = new FileContent(tag, fileLength, ByteArray.ToUInt16(this.data, offset + 3));
+                    fileID = ByteArray.ToHexString(this.data, offset, 2);
+                    fileOccurrence = ByteArray.ToUInt8(this.data, offset + 2);
+                    FileContent fileContent = new FileContent(fileID, fileOccurrence, ByteArray.ToUInt16(this.data, offset + 3));
                     fileContent.contents = ByteArray.Subbyte(this.data, offset + 5, fileContent.fileLength);
                     this.FileContents.Add(fileContent);
                     offset += 5 + fileContent.fileLength;
@@ -345,8 +345,8 @@ namespace Valnenix.Files
             }
             catch (Exception ex)
             {
-                Exception pEx = new ApplicationException(string.Format(Resources.CardParseException, tag, fileLength), ex);
-                this.FileParseException = new ReadFileException(Resources.CardReadFileException, pEx);
+                Exception parseException = new ApplicationException(string.Format(Resources.CardParseException, fileID, fileOccurrence), ex);
+                this.FileParseException = new ReadFileException(Resources.CardReadFileException, parseException);
                 return false;
             }
         }
@@ -445,8 +445,8 @@ namespace Valnenix.Files
             }
             catch (Exception ex)
             {
-                Exception cEx = new ApplicationException(string.Format(Resources.VehicleUnitParseException, fileID), ex);
-                this.FileParseException = new ReadFileException(Resources.VehicleUnitReadFileException, cEx);
+                Exception parseException = new ApplicationException(string.Format(Resources.VehicleUnitParseException, fileID), ex);
+                this.FileParseException = new ReadFileException(Resources.VehicleUnitReadFileException, parseException);
                 return false;
             }
         }
@@ -747,11 +747,11 @@ namespace Valnenix.Files
             {
                 var recordHeader = ByteArray.Subbyte(this.data, ptr, 5);
                 var recordType = ((RecordType)ByteArray.ToUInt8(this.data, ptr));
-                var noOfRecords = ByteArray.ToUInt16(this.data, ptr + 1);
-                var recordLength = ByteArray.ToUInt16(this.data, ptr + 3);
-                var recordArrayLength = noOfRecords * recordLength;
+                var recordSize = ByteArray.ToUInt16(this.data, ptr + 1);
+                var noOfRecords = ByteArray.ToUInt16(this.data, ptr + 3);
+                var recordArrayLength = recordSize * noOfRecords;
 
-                FileContent fileContent = new FileContent(fileID, recordType.ToString(), occurrence, recordLength, noOfRecords);
+                FileContent fileContent = new FileContent(fileID, recordType.ToString(), occurrence, noOfRecords, recordSize);
                 fileContent.contents = ByteArray.Subbyte(this.data, ptr + 5, recordArrayLength);
                 this.FileContents.Add(fileContent);
 
