@@ -276,7 +276,7 @@ namespace Valnenix.Files.Tests
 
         /// <summary>
         /// A firmware image: header "V1.23A" with date 0, product mask "DD7____" at 928 and checksum 133991 at 1000,
-        /// both encoded as 003's ObveRix.Cryptography encodes them, languages header "V2.05B" at 65536.
+        /// both encoded as Valnenix.digiDevice's ObveRix.Cryptography encodes them, languages header "V2.05B" at 65536.
         /// </summary>
         public static byte[] Image
         {

@@ -43,7 +43,7 @@ namespace Valnenix.Files.Tests
         public void SignedDownloadFirmwareKeepsItsMaskAndChecksumInTheHeader()
         {
             byte[] image = C(Z(4), T(30), H("AA"), Ia5("V1.07C", 24), Ia5("Portable", 14), Z(9), Ia5("DD6_____", 8), Enumerable.Range(0, 300).Select(i => (byte)i).ToArray());
-            Encoding.ASCII.GetBytes("DB7U353FD").CopyTo(image, 47); // checksum 33743 as 003 encodes it
+            Encoding.ASCII.GetBytes("DB7U353FD").CopyTo(image, 47); // checksum 33743 as Valnenix.digiDevice encodes it
 
             TachographFile file = Open(image);
             Assert.Equal(new[] { "1.07C", "Portable", "DD6_____" }, new object[] { file.Firmware.FirmwareVersion, file.Firmware.Comments, file.Firmware.ProductMask }.Select(v => v.ToString()));

@@ -19,7 +19,7 @@ namespace digiCentralAuthenticateConfiguration.Tests
 {
     /// <summary>
     /// Runs the configuration program's forms in the test process: settings and registered services
-    /// in a private folder, the service (002) registered with the stand-in service manager, one UI
+    /// in a private folder, the service registered with the stand-in service manager, one UI
     /// thread per test.
     /// </summary>
     internal static class Harness
@@ -49,9 +49,9 @@ namespace digiCentralAuthenticateConfiguration.Tests
             ApplicationSettings.LoadSettings();
             if (registered)
             {
-                // bin/<configuration>/net48 of this project and of 002
+                // bin/<configuration>/net48 of this project and of the service
                 string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
-                string program = Path.GetFullPath(Path.Combine(bin, "../../../../../002_digiCentralAuthenticate/src/bin",
+                string program = Path.GetFullPath(Path.Combine(bin, "../../../../../digiCentralAuthenticate/bin",
                     Path.GetFileName(Path.GetDirectoryName(bin)), "net48/digiCentralAuthenticate.exe"));
                 using (Process p = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" register \"{1}\" \"{1}\" \"{2}\"",
                     typeof(ServiceController).Assembly.Location, ServiceName, program)) { UseShellExecute = false, RedirectStandardOutput = true }))
