@@ -471,7 +471,7 @@ namespace digiCentralAuthenticateConfiguration
             // them at the end. The proxy fields are stored even when no proxy is used.
             digiCentralAuthenticate.Properties.ApplicationSettings.Default.HostName = this.textBoxHostName.Text;
             digiCentralAuthenticate.Properties.ApplicationSettings.Default.PortNumber = (int)this.numericPortNumber.Value;
-            if (this.checkBoxUseProxy.Checked == false)
+            if (!this.checkBoxUseProxy.Checked)
             {
                 digiCentralAuthenticate.Properties.ApplicationSettings.Default.UseProxy = digiCentral.ProxyOptions.None;
             }

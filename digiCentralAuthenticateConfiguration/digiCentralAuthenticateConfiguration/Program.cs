@@ -39,7 +39,7 @@ namespace digiCentralAuthenticateConfiguration
 
 		protected override void OnCreateMainForm()
 		{
-			if (digiCentralAuthenticate.Properties.ApplicationSettings.IsDefaults == true)
+			if (digiCentralAuthenticate.Properties.ApplicationSettings.IsDefaults)
 			{
 				this.MainForm = new Configure();
 			}
