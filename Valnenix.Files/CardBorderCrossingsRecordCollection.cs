@@ -34,7 +34,7 @@ namespace Valnenix.Files
 
         /// <summary>Récupère le document le plus récent.</summary>
         public CardBorderCrossingRecord Newest
-        { get { return new CardBorderCrossingRecord(ByteArray.Subbyte(GetBytes(), 2 + 17 * this.borderCrossingPointerNewestRecord, 17)); } }
+        { get { return new CardBorderCrossingRecord(RecordInSlot(2, 17, this.borderCrossingPointerNewestRecord)); } }
     }
 
     /// <summary>

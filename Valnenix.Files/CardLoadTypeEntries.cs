@@ -36,7 +36,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CardLoadTypeEntryRecord Newest
-        { get { return new CardLoadTypeEntryRecord(ByteArray.Subbyte(GetBytes(), 2 + 5 * this.loadTypeEntryPointerNewestRecord, 5)); } }
+        { get { return new CardLoadTypeEntryRecord(RecordInSlot(2, 5, this.loadTypeEntryPointerNewestRecord)); } }
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CardLoadUnloadRecord Newest
-        { get { return new CardLoadUnloadRecord(ByteArray.Subbyte(GetBytes(), 2 + 20 * this.loadUnloadPointerNewestRecord, 20)); } }
+        { get { return new CardLoadUnloadRecord(RecordInSlot(2, 20, this.loadUnloadPointerNewestRecord)); } }
     }
 
     /// <summary>CardLoadUnloadRecord</summary>

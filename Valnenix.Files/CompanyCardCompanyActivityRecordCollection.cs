@@ -36,7 +36,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CompanyActivityRecord Newest
-        { get { return new CompanyActivityRecord(ByteArray.Subbyte(GetBytes(), 2 + 46 * companyPointerNewestRecord, 46)); } }
+        { get { return new CompanyActivityRecord(RecordInSlot(2, 46, companyPointerNewestRecord)); } }
     }
     
     /// <summary>

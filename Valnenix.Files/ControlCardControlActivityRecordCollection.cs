@@ -34,7 +34,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public ControlActivityRecord Newest
-        { get { return new ControlActivityRecord(ByteArray.Subbyte(GetBytes(), 2 + 46 * controlPointerNewestRecord, 46)); } }
+        { get { return new ControlActivityRecord(RecordInSlot(2, 46, controlPointerNewestRecord)); } }
     }
 
     /// <summary>

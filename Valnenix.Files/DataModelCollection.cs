@@ -21,6 +21,8 @@ namespace Valnenix.Files
 		public void CopyTo(T[] array, int arrayIndex) { InnerList.CopyTo(array, arrayIndex); }
 
 		protected List<T> InnerList { get; }
+		/// <summary>The bytes of the record in a slot of the record array that starts at firstRecord.</summary>
+		protected byte[] RecordInSlot(int firstRecord, int recordSize, int slot) { return GetBytes().Subbyte(firstRecord + recordSize * slot, recordSize); }
 		public IEnumerator<T> GetEnumerator() { return InnerList.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return InnerList.GetEnumerator(); }
 		void ICollection<T>.Add(T item) { throw new NotSupportedException(); }

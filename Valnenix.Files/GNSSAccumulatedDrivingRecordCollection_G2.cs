@@ -13,7 +13,7 @@ public class GNSSAccumulatedDrivingRecordCollection_G2 : DataModelCollection<GNS
     }
     public GNSSAccumulatedDrivingRecord Newest {
         get {
-            return new GNSSAccumulatedDrivingRecord(GetBytes().Subbyte(2 + 18 * gnssADPointerNewestRecord, 18));
+            return new GNSSAccumulatedDrivingRecord(RecordInSlot(2, 18, gnssADPointerNewestRecord));
         }
     }
 }

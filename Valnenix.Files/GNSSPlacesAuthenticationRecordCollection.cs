@@ -32,7 +32,7 @@ namespace Valnenix.Files
 
         /// <summary>Enregistrement le plus récent des autés GNSS.</summary>
         public GNSSAuthStatusAccumulatedDrivingRecord Newest
-        { get { return new GNSSAuthStatusAccumulatedDrivingRecord(ByteArray.Subbyte(GetBytes(), 2 + 5 * this.gnssAuthAccumulatedDrivingPointerNewestRecord, 5)); } }
+        { get { return new GNSSAuthStatusAccumulatedDrivingRecord(RecordInSlot(2, 5, this.gnssAuthAccumulatedDrivingPointerNewestRecord)); } }
     }
 
     /// <summary>GNSS Authentication record.</summary>

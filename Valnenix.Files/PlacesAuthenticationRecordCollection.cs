@@ -15,7 +15,7 @@ public class PlacesAuthenticationRecordCollection : DataModelCollection<PlaceAut
     }
     public PlaceAuthStatusRecord Newest {
         get {
-            return new PlaceAuthStatusRecord(GetBytes().Subbyte(2 + 5 * placeAuthPointerNewestRecord, 5));
+            return new PlaceAuthStatusRecord(RecordInSlot(2, 5, placeAuthPointerNewestRecord));
         }
     }
 }

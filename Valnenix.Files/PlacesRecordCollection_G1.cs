@@ -15,7 +15,7 @@ public class PlacesRecordCollection_G1 : DataModelCollection<PlacesRecord_G1> {
     }
     public PlacesRecord_G1 Newest {
         get {
-            return new PlacesRecord_G1(GetBytes().Subbyte(1 + 10 * placePointerNewestRecord, 10));
+            return new PlacesRecord_G1(RecordInSlot(1, 10, placePointerNewestRecord));
         }
     }
 }

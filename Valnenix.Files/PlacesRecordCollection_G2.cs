@@ -15,7 +15,7 @@ public class PlacesRecordCollection_G2 : DataModelCollection<PlacesRecord_G2> {
     }
     public PlacesRecord_G2 Newest {
         get {
-            return new PlacesRecord_G2(GetBytes().Subbyte(2 + 21 * placePointerNewestRecord, 21));
+            return new PlacesRecord_G2(RecordInSlot(2, 21, placePointerNewestRecord));
         }
     }
 }

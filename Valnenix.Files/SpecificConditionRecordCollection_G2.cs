@@ -14,7 +14,7 @@ public class SpecificConditionRecordCollection_G2 : DataModelCollection<Specific
     }
     public SpecificConditionRecord Newest {
         get {
-            return new SpecificConditionRecord(GetBytes().Subbyte(2 + 5 * conditionPointerNewestRecord, 5));
+            return new SpecificConditionRecord(RecordInSlot(2, 5, conditionPointerNewestRecord));
         }
     }
 }

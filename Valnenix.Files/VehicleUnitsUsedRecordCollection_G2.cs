@@ -13,7 +13,7 @@ public class VehicleUnitsUsedRecordCollection_G2 : DataModelCollection<VehicleUn
     }
     public VehicleUnitsUsedRecord Newest {
         get {
-            return new VehicleUnitsUsedRecord(GetBytes().Subbyte(2 + 10 * vehicleUnitPointerNewestRecord, 10));
+            return new VehicleUnitsUsedRecord(RecordInSlot(2, 10, vehicleUnitPointerNewestRecord));
         }
     }
 }

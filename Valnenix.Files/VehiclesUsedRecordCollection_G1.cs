@@ -15,7 +15,7 @@ public class VehiclesUsedRecordCollection_G1 : DataModelCollection<VehiclesUsedR
     }
     public VehiclesUsedRecord_G1 Newest {
         get {
-            return new VehiclesUsedRecord_G1(GetBytes().Subbyte(2 + 31 * vehiclePointerNewestRecord, 31));
+            return new VehiclesUsedRecord_G1(RecordInSlot(2, 31, vehiclePointerNewestRecord));
         }
     }
 }

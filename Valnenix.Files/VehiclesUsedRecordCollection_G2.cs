@@ -13,7 +13,7 @@ public class VehiclesUsedRecordCollection_G2 : DataModelCollection<VehiclesUsedR
     }
     public VehiclesUsedRecord_G2 Newest {
         get {
-            return new VehiclesUsedRecord_G2(GetBytes().Subbyte(2 + 48 * vehiclePointerNewestRecord, 48));
+            return new VehiclesUsedRecord_G2(RecordInSlot(2, 48, vehiclePointerNewestRecord));
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CalibrationRecord_G1 Newest
-        { get { return new CalibrationRecord_G1(ByteArray.Subbyte(GetBytes(), 3 + 105 * calibrationPointerNewestRecord, 105)); } }
+        { get { return new CalibrationRecord_G1(RecordInSlot(3, 105, calibrationPointerNewestRecord)); } }
     }
 
     /// <summary>Information sur l'étalonnage.</summary>
@@ -138,7 +138,7 @@ namespace Valnenix.Files
 
         /// <summary>Récupère le document le plus récent.</summary>
         public CalibrationRecord_G2 Newest
-        { get { return new CalibrationRecord_G2(ByteArray.Subbyte(GetBytes(), 4 + 178 * calibrationPointerNewestRecord, 178)); } }
+        { get { return new CalibrationRecord_G2(RecordInSlot(4, 178, calibrationPointerNewestRecord)); } }
     }
 
     /// <summary>Information sur l'étalonnage.</summary>
@@ -246,7 +246,7 @@ namespace Valnenix.Files
 
         /// <summary>Document le plus récent.</summary>
         public CalibrationAdditionalDataRecord Newest
-        { get { return new CalibrationAdditionalDataRecord(ByteArray.Subbyte(GetBytes(), 2 + 27 * calibrationPointerNewestRecord, 27)); } }
+        { get { return new CalibrationAdditionalDataRecord(RecordInSlot(2, 27, calibrationPointerNewestRecord)); } }
     }
 
     /// <summary>Information sur l'étalonnage.</summary>
