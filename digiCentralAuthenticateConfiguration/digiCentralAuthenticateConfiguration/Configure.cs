@@ -52,9 +52,14 @@ namespace digiCentralAuthenticateConfiguration
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             // A closed form no longer hears of readers coming and going.
+            this.UnsubscribeCardReaders();
+            base.OnFormClosed(e);
+        }
+
+        private void UnsubscribeCardReaders()
+        {
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
-            base.OnFormClosed(e);
         }
 
         protected override void OnShown(EventArgs e)
@@ -514,8 +519,7 @@ namespace digiCentralAuthenticateConfiguration
             this.comboBoxCardReader.Items.Clear();
 
             // A refresh subscribes again: the earlier subscription goes first.
-            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
-            Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected -= new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
+            this.UnsubscribeCardReaders();
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderConnected += new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderConnected);
             Valnenix.digiDevice.DeviceManager.CardReaders.CardReaderDisconnected += new Valnenix.digiDevice.CardReaderConnectionEventHandler(CardReaders_CardReaderDisconnected);
 
